@@ -1,0 +1,44 @@
+namespace Acoustics
+{
+	/// <summary>
+	/// Band-pass filter: a low-pass chain followed by a high-pass chain.
+	/// </summary>
+	public class BandpassFilter
+	{
+		/// <summary>
+		/// Audio low-pass chain.
+		/// </summary>
+		protected BiquadChain lowPassChain;
+
+		/// <summary>
+		/// Audio high-pass chain.
+		/// </summary>
+		protected BiquadChainAlt highPassChain;
+
+		/// <summary>
+		/// Creates a new instance of <see cref="BandpassFilter"/>.
+		/// </summary>
+		/// <param name="freqCut">The cut-off frequency of the high-pass chain.</param>
+		/// <param name="orderCut">The cut-off frequency of the low-pass chain.</param>
+		/// <param name="order">Number of stages in each chain.</param>
+		/// <param name="sampleRate">The sampling rate of the signal.</param>
+		public BandpassFilter(double freqCut, double orderCut, int order, double sampleRate)
+		{
+			// orderCut sets the low-pass chain and freqCut the high-pass chain. The pass band lies
+			// between them only while freqCut is the lower of the two.
+			lowPassChain = new BiquadChain(orderCut, order, sampleRate);
+			highPassChain = new BiquadChainAlt(freqCut, order, sampleRate);
+		}
+
+		/// <summary>
+		/// Filters one sample.
+		/// </summary>
+		/// <param name="input">The input sample.</param>
+		public double Process(double input)
+		{
+			// The low-pass chain runs first. Both chains keep state, so every sample of one signal
+			// must go through the same instance.
+			return highPassChain.Process(lowPassChain.Process(input));
+		}
+	}
+}

@@ -1,0 +1,176 @@
+using System.ComponentModel;
+using App.Localization;
+
+namespace Acoustics
+{
+	/// <summary>
+	/// An instrument owns two zones: a primary one enabled by default and a secondary one disabled
+	/// by default.
+	/// </summary>
+	public class Instrument : INotifyPropertyChanged
+	{
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		private string name = StringResources.GetText139();
+		private int program;
+		private VoiceMode group;
+		private int sustain;
+		/// <summary>
+		/// Reverb and chorus start at 64 and voices at 2; other numeric settings start at 0.
+		/// </summary>
+		private int reverb = 64;
+		private int chorus = 64;
+		private int voices = 2;
+		private int cutoff;
+		private Zone primaryZone;
+		private Zone secondaryZone;
+
+		public Instrument()
+		{
+			Zone primary = new Zone();
+			primary.SetEnabled(true);
+			primary.SetTrigger(Polarity.Primary);
+			ProfileBuilder primaryRange = new ProfileBuilder();
+			primaryRange.A(127);
+			primaryRange.a(0);
+			primaryRange.B(127);
+			primaryRange.b(0);
+			primaryRange.C(127);
+			primaryRange.c(0);
+			primaryRange.D(127);
+			primaryRange.d(0);
+			// The two zone ranges are built identically except for E, which is -1 for the primary
+			// and 0 for the secondary.
+			primaryRange.E(-1);
+			primary.SetKeyRange(primaryRange);
+			this.SetPrimaryZone(primary);
+			Zone secondary = new Zone();
+			secondary.SetEnabled(false);
+			secondary.SetTrigger(Polarity.Secondary);
+			ProfileBuilder secondaryRange = new ProfileBuilder();
+			secondaryRange.A(127);
+			secondaryRange.a(0);
+			secondaryRange.B(127);
+			secondaryRange.b(0);
+			secondaryRange.C(127);
+			secondaryRange.c(0);
+			secondaryRange.D(127);
+			secondaryRange.d(0);
+			secondaryRange.E(0);
+			secondary.SetKeyRange(secondaryRange);
+			this.SetSecondaryZone(secondary);
+		}
+
+		public string Name
+		{
+			get
+			{
+				return this.name;
+			}
+			set
+			{
+				// Names go through BinaryUtil.A with 10, a different value from the 16 used for
+				// sample names, before comparing.
+				string text = BinaryUtil.A(value, 10);
+				if (this.name != text)
+				{
+					this.name = text;
+					if (this.PropertyChanged != null)
+					{
+						this.PropertyChanged(this, new PropertyChangedEventArgs(StringResources.GetText21()));
+					}
+				}
+			}
+		}
+
+		public void SetProgram(int value)
+		{
+			this.program = value;
+		}
+
+		public int GetProgram()
+		{
+			return this.program;
+		}
+
+		public void SetGroup(VoiceMode value)
+		{
+			this.group = value;
+		}
+
+		public VoiceMode GetGroup()
+		{
+			return this.group;
+		}
+
+		public int GetSustain()
+		{
+			return this.sustain;
+		}
+
+		public void SetSustain(int value)
+		{
+			this.sustain = value;
+		}
+
+		public int GetReverb()
+		{
+			return this.reverb;
+		}
+
+		public void SetReverb(int value)
+		{
+			this.reverb = value;
+		}
+
+		public int GetChorus()
+		{
+			return this.chorus;
+		}
+
+		public void SetChorus(int value)
+		{
+			this.chorus = value;
+		}
+
+		public int GetVoices()
+		{
+			return this.voices;
+		}
+
+		public void SetVoices(int value)
+		{
+			this.voices = value;
+		}
+
+		public int GetCutoff()
+		{
+			return this.cutoff;
+		}
+
+		public void SetCutoff(int value)
+		{
+			this.cutoff = value;
+		}
+
+		public Zone GetPrimaryZone()
+		{
+			return this.primaryZone;
+		}
+
+		public void SetPrimaryZone(Zone value)
+		{
+			this.primaryZone = value;
+		}
+
+		public Zone GetSecondaryZone()
+		{
+			return this.secondaryZone;
+		}
+
+		public void SetSecondaryZone(Zone value)
+		{
+			this.secondaryZone = value;
+		}
+	}
+}
