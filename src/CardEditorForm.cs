@@ -93,7 +93,7 @@ namespace Acoustics
 		public CardEditorForm()
 		{
 			this.InitializeComponent();
-			this.Icon = Icons.GetAppIcon();
+			this.Icon = Icons.LoadIcon;
 			this.title = Application.ProductName + StringResources.GetText20() + Application.ProductVersion;
 
 			this.UpdateTitle();
@@ -102,14 +102,14 @@ namespace Acoustics
 			this.uploader = new SampleUploader();
 			// The uploader must exist before DevicesIndexChanged_ runs below, since that handler
 			// selects a preset on it.
-			this.uploader.ProgressChanged(this.ThreadProgress);
-			this.uploader.Finished(this.ThreadCompleted);
+			this.uploader.ProgressChanged += this.ThreadProgress;
+			this.uploader.Finished += this.ThreadCompleted;
 
 			// update status label
 			this.lbTimer.Text = string.Empty;
 
 			// gather device connection state
-			this.cbDevices.DataSource = this.uploader.Presets();
+			this.cbDevices.DataSource = this.uploader.Presets;
 			this.DevicesIndexChanged_(this.cbDevices, EventArgs.Empty);
 
 			// voice modes
@@ -1180,7 +1180,7 @@ namespace Acoustics
 			// 
 			// bnMoveDown
 			// 
-			this.bnMoveDown.Image = Icons.GetMoveDown();
+			this.bnMoveDown.Image = Icons.LoadSecondaryBitmap;
 			this.bnMoveDown.Location = new System.Drawing.Point(117, 284);
 			this.bnMoveDown.Name = StringResources.GetText60();
 			this.bnMoveDown.Size = new System.Drawing.Size(24, 64);
@@ -1189,7 +1189,7 @@ namespace Acoustics
 			// 
 			// bnMoveUp
 			// 
-			this.bnMoveUp.Image = Icons.GetMoveUp();
+			this.bnMoveUp.Image = Icons.LoadTertiaryBitmap;
 			this.bnMoveUp.Location = new System.Drawing.Point(117, 214);
 			this.bnMoveUp.Name = StringResources.GetText61();
 			this.bnMoveUp.Size = new System.Drawing.Size(24, 64);
@@ -1198,7 +1198,7 @@ namespace Acoustics
 			// 
 			// bnRemove
 			// 
-			this.bnRemove.Image = Icons.GetRemove();
+			this.bnRemove.Image = Icons.LoadQuaternaryBitmap;
 			this.bnRemove.Location = new System.Drawing.Point(85, 574);
 			this.bnRemove.Name = StringResources.GetText62();
 			this.bnRemove.Size = new System.Drawing.Size(24, 24);
@@ -1216,7 +1216,7 @@ namespace Acoustics
 			// 
 			// bnAdd
 			// 
-			this.bnAdd.Image = Icons.GetAdd();
+			this.bnAdd.Image = Icons.LoadPrimaryBitmap;
 			this.bnAdd.Location = new System.Drawing.Point(55, 574);
 			this.bnAdd.Name = StringResources.GetText64();
 			this.bnAdd.Size = new System.Drawing.Size(24, 24);
@@ -1494,7 +1494,7 @@ namespace Acoustics
 			// 
 			// wvWave1
 			// 
-			this.wvWave1.SetCaption(StringResources.GetText114());
+			this.wvWave1.SetTitle(StringResources.GetText114());
 			this.wvWave1.SetLargeStep(10);
 			this.wvWave1.Location = new System.Drawing.Point(104, 252);
 			this.wvWave1.SetMaximum(127);
@@ -1503,7 +1503,7 @@ namespace Acoustics
 			this.wvWave1.SetBipolar(false);
 			this.wvWave1.SetReadOnly(false);
 			this.wvWave1.Size = new System.Drawing.Size(50, 90);
-			this.wvWave1.SetSmallStep(1);
+			this.wvWave1.SetStep(1);
 			this.wvWave1.TabIndex = 147;
 			this.wvWave1.Text = StringResources.GetText114();
 			this.wvWave1.SetUnit(null);
@@ -1512,7 +1512,7 @@ namespace Acoustics
 			// 
 			// wvWave2
 			// 
-			this.wvWave2.SetCaption(StringResources.GetText116());
+			this.wvWave2.SetTitle(StringResources.GetText116());
 			this.wvWave2.SetLargeStep(10);
 			this.wvWave2.Location = new System.Drawing.Point(160, 252);
 			this.wvWave2.SetMaximum(127);
@@ -1521,7 +1521,7 @@ namespace Acoustics
 			this.wvWave2.SetBipolar(false);
 			this.wvWave2.SetReadOnly(false);
 			this.wvWave2.Size = new System.Drawing.Size(50, 90);
-			this.wvWave2.SetSmallStep(1);
+			this.wvWave2.SetStep(1);
 			this.wvWave2.TabIndex = 152;
 			this.wvWave2.Text = StringResources.GetText117();
 			this.wvWave2.SetUnit(null);

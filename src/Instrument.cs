@@ -31,32 +31,32 @@ namespace Acoustics
 			primary.SetEnabled(true);
 			primary.SetTrigger(Polarity.Primary);
 			ProfileBuilder primaryRange = new ProfileBuilder();
-			primaryRange.A(127);
-			primaryRange.a(0);
-			primaryRange.B(127);
-			primaryRange.b(0);
-			primaryRange.C(127);
-			primaryRange.c(0);
-			primaryRange.D(127);
-			primaryRange.d(0);
-			// The two zone ranges are built identically except for E, which is -1 for the primary
+			primaryRange.Level1 = 127;
+			primaryRange.Rate1 = 0;
+			primaryRange.Level2 = 127;
+			primaryRange.Rate2 = 0;
+			primaryRange.Level3 = 127;
+			primaryRange.Rate3 = 0;
+			primaryRange.Level4 = 127;
+			primaryRange.Rate4 = 0;
+			// The two zone ranges are built identically except for Curve, which is -1 for the primary
 			// and 0 for the secondary.
-			primaryRange.E(-1);
+			primaryRange.Curve = -1;
 			primary.SetKeyRange(primaryRange);
 			this.SetPrimaryZone(primary);
 			Zone secondary = new Zone();
 			secondary.SetEnabled(false);
 			secondary.SetTrigger(Polarity.Secondary);
 			ProfileBuilder secondaryRange = new ProfileBuilder();
-			secondaryRange.A(127);
-			secondaryRange.a(0);
-			secondaryRange.B(127);
-			secondaryRange.b(0);
-			secondaryRange.C(127);
-			secondaryRange.c(0);
-			secondaryRange.D(127);
-			secondaryRange.d(0);
-			secondaryRange.E(0);
+			secondaryRange.Level1 = 127;
+			secondaryRange.Rate1 = 0;
+			secondaryRange.Level2 = 127;
+			secondaryRange.Rate2 = 0;
+			secondaryRange.Level3 = 127;
+			secondaryRange.Rate3 = 0;
+			secondaryRange.Level4 = 127;
+			secondaryRange.Rate4 = 0;
+			secondaryRange.Curve = 0;
 			secondary.SetKeyRange(secondaryRange);
 			this.SetSecondaryZone(secondary);
 		}

@@ -23,6 +23,10 @@ namespace Acoustics
 
 
 			int num_samples = input.Length;
+			for (int i = 0; i < num_samples; i++)
+			{
+				inputArraySample[i] = (short)(BinaryUtil.Clamp(input[i], -1f, 1f) * short.MaxValue);
+			}
 
 			k = 0.9999;
 

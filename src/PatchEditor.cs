@@ -33,7 +33,7 @@ namespace Acoustics
         private Button removeButton;
         private Button addButton;
         private ListBox sampleListBox;
-        private WaveView waveView;
+        private WaveformView waveView;
         private GroupBox loopGroupBox;
         private CheckBox snapCheckBox;
         private CheckBox loopCheckBox;
@@ -263,7 +263,7 @@ namespace Acoustics
                 this.fadeUpDown.Maximum = num;
                 this.startUpDown.Value = this.selectedEntry.GetLoopSettings().GetStart();
                 this.endUpDown.Value = this.selectedEntry.GetLoopSettings().GetEnd();
-                this.fadeUpDown.Value = this.selectedEntry.GetLoopSettings().GetFade();
+                this.fadeUpDown.Value = this.selectedEntry.GetLoopSettings().GetFadeLength();
                 this.loopCheckBox.Checked = this.selectedEntry.IsLoopEnabled();
                 this.blockSizeKnob.SetValue((int)this.selectedEntry.GetBlockSize());
                 this.sampleStartKnob.SetValue((int)this.selectedEntry.GetSampleStart());
@@ -301,15 +301,15 @@ namespace Acoustics
                 this.sampleListBox.DataSource = this.samples;
                 this.sampleListBox.DisplayMember = StringResources.GetText21();
                 this.sampleListBox.ResetBindings();
-                this.level1Knob.SetValue(this.zone.GetKeyRange().GetLevel1());
-                this.rate1Knob.SetValue(this.zone.GetKeyRange().GetRate1());
-                this.level2Knob.SetValue(this.zone.GetKeyRange().GetLevel2());
-                this.rate2Knob.SetValue(this.zone.GetKeyRange().GetRate2());
-                this.level3Knob.SetValue(this.zone.GetKeyRange().GetLevel3());
-                this.rate3Knob.SetValue(this.zone.GetKeyRange().GetRate3());
-                this.level4Knob.SetValue(this.zone.GetKeyRange().GetLevel4());
-                this.rate4Knob.SetValue(this.zone.GetKeyRange().GetRate4());
-                this.delayKnob.SetValue(this.zone.GetKeyRange().GetDelay());
+                this.level1Knob.SetValue(this.zone.GetKeyRange().Level1);
+                this.rate1Knob.SetValue(this.zone.GetKeyRange().Rate1);
+                this.level2Knob.SetValue(this.zone.GetKeyRange().Level2);
+                this.rate2Knob.SetValue(this.zone.GetKeyRange().Rate2);
+                this.level3Knob.SetValue(this.zone.GetKeyRange().Level3);
+                this.rate3Knob.SetValue(this.zone.GetKeyRange().Rate3);
+                this.level4Knob.SetValue(this.zone.GetKeyRange().Level4);
+                this.rate4Knob.SetValue(this.zone.GetKeyRange().Rate4);
+                this.delayKnob.SetValue(this.zone.GetKeyRange().Curve);
             }
             else
             {
@@ -407,15 +407,12 @@ namespace Acoustics
 
         private void Recalculate(RenderScope scope, bool refreshView)
         {
-            // With nothing to render, the buffer is zeroed in place rather than dropped, so
-            // holders of GetRenderBuffer see silence.
+            // With nothing to render, an empty buffer replaces the last one, which may be a
+            // sample's own data, so holders of GetRenderBuffer see silence.
             if (((this.patch == null) || (this.zone == null)) || (this.selectedEntry == null))
             {
-                this.waveView.Clear();
-                if (this.renderBuffer != null)
-                {
-                    Array.Clear(this.renderBuffer, 0, this.renderBuffer.Length);
-                }
+                this.waveView.ClearWaveform();
+                this.renderBuffer = new float[0];
             }
             else
             {
@@ -446,11 +443,11 @@ namespace Acoustics
                     {
                         if (this.playbackState == PlaybackState.Playing)
                         {
-                            this.waveView.SetPlaybackData(this.previewBuffer);
+                            this.waveView.SetEnvelope(this.previewBuffer);
                         }
                         else
                         {
-                            this.waveView.StopPlayback();
+                            this.waveView.ClearEnvelope();
                         }
                     }
                 }
@@ -479,7 +476,7 @@ namespace Acoustics
             }
             if (box == this.rootKeyComboBox)
             {
-                this.selectedEntry.SetRootKey(NoteConverter.GetNote(box.SelectedIndex));
+                this.selectedEntry.SetAmpEnvelope(NoteConverter.GetNote(box.SelectedIndex));
             }
             if (this.changed != null)
             {
@@ -541,7 +538,7 @@ namespace Acoustics
                         num = -1;
                         if (this.linkCheckBox.Checked)
                         {
-                            num = this.selectedEntry.GetLoopSettings().GetFade() - this.selectedEntry.GetLoopSettings().GetEnd();
+                            num = this.selectedEntry.GetLoopSettings().GetFadeLength() - this.selectedEntry.GetLoopSettings().GetEnd();
                         }
                         if (!af)
                         {
@@ -554,13 +551,13 @@ namespace Acoustics
                         }
                         if (this.linkCheckBox.Checked)
                         {
-                            this.selectedEntry.GetLoopSettings().SetFade(this.selectedEntry.GetLoopSettings().GetEnd() + num);
-                            this.fadeUpDown.Value = this.selectedEntry.GetLoopSettings().GetFade();
+                            this.selectedEntry.GetLoopSettings().SetFadeLength(this.selectedEntry.GetLoopSettings().GetEnd() + num);
+                            this.fadeUpDown.Value = this.selectedEntry.GetLoopSettings().GetFadeLength();
                         }
                         // Green marks a fade-to-end distance that is a multiple of 4; any other
                         // distance shows red. The C# remainder keeps the sign, so a distance of -8
                         // gives 0 (green) and -3 gives -3 (red).
-                        if (((this.selectedEntry.GetLoopSettings().GetFade() - this.selectedEntry.GetLoopSettings().GetEnd()) % 4) == 0)
+                        if (((this.selectedEntry.GetLoopSettings().GetFadeLength() - this.selectedEntry.GetLoopSettings().GetEnd()) % 4) == 0)
                         {
                             this.endUpDown.ForeColor = Color.Green;
                         }
@@ -576,23 +573,23 @@ namespace Acoustics
                         num = -1;
                         if (this.linkCheckBox.Checked)
                         {
-                            num =  this.selectedEntry.GetLoopSettings().GetFade() - this.selectedEntry.GetLoopSettings().GetEnd();
+                            num =  this.selectedEntry.GetLoopSettings().GetFadeLength() - this.selectedEntry.GetLoopSettings().GetEnd();
                         }
                         if (!af)
                         {
                             this.selectedEntry.AdjustFadeLength(ad, ae, num);
-                            this.fadeUpDown.Value =  this.selectedEntry.GetLoopSettings().GetFade();
+                            this.fadeUpDown.Value =  this.selectedEntry.GetLoopSettings().GetFadeLength();
                         }
                         else
                         {
-                            this.selectedEntry.GetLoopSettings().SetFade(Convert.ToInt32(down.Value));
+                            this.selectedEntry.GetLoopSettings().SetFadeLength(Convert.ToInt32(down.Value));
                         }
                         if (this.linkCheckBox.Checked)
                         {
-                            this.selectedEntry.GetLoopSettings().SetEnd( this.selectedEntry.GetLoopSettings().GetFade() - num);
+                            this.selectedEntry.GetLoopSettings().SetEnd( this.selectedEntry.GetLoopSettings().GetFadeLength() - num);
                             this.endUpDown.Value =  this.selectedEntry.GetLoopSettings().GetEnd();
                         }
-                        if (((this.selectedEntry.GetLoopSettings().GetFade() - this.selectedEntry.GetLoopSettings().GetEnd()) % 4) == 0)
+                        if (((this.selectedEntry.GetLoopSettings().GetFadeLength() - this.selectedEntry.GetLoopSettings().GetEnd()) % 4) == 0)
                         {
                             this.endUpDown.ForeColor = Color.Green;
                         }
@@ -629,47 +626,47 @@ namespace Acoustics
                 {
                     // Envelope knobs write to the zone's key range, so they affect every sample in
                     // the zone. Sample start and block size write only to the selected sample.
-                    this.zone.GetKeyRange().SetRate1(knob.GetValue());
+                    this.zone.GetKeyRange().Rate1 = knob.GetValue();
                     type = RenderScope.Both;
                 }
                 else if (knob == this.level1Knob)
                 {
-                    this.zone.GetKeyRange().SetLevel1(knob.GetValue());
+                    this.zone.GetKeyRange().Level1 = knob.GetValue();
                     type = RenderScope.Both;
                 }
                 else if (knob == this.rate2Knob)
                 {
-                    this.zone.GetKeyRange().SetRate2(knob.GetValue());
+                    this.zone.GetKeyRange().Rate2 = knob.GetValue();
                     type = RenderScope.Both;
                 }
                 else if (knob == this.level2Knob)
                 {
-                    this.zone.GetKeyRange().SetLevel2(knob.GetValue());
+                    this.zone.GetKeyRange().Level2 = knob.GetValue();
                     type = RenderScope.Both;
                 }
                 else if (knob == this.rate3Knob)
                 {
-                    this.zone.GetKeyRange().SetRate3(knob.GetValue());
+                    this.zone.GetKeyRange().Rate3 = knob.GetValue();
                     type = RenderScope.Both;
                 }
                 else if (knob == this.level3Knob)
                 {
-                    this.zone.GetKeyRange().SetLevel3(knob.GetValue());
+                    this.zone.GetKeyRange().Level3 = knob.GetValue();
                     type = RenderScope.Both;
                 }
                 else if (knob == this.rate4Knob)
                 {
-                    this.zone.GetKeyRange().SetRate4(knob.GetValue());
+                    this.zone.GetKeyRange().Rate4 = knob.GetValue();
                     type = RenderScope.Both;
                 }
                 else if (knob == this.level4Knob)
                 {
-                    this.zone.GetKeyRange().SetLevel4(knob.GetValue());
+                    this.zone.GetKeyRange().Level4 = knob.GetValue();
                     type = RenderScope.Both;
                 }
                 else if (knob == this.delayKnob)
                 {
-                    this.zone.GetKeyRange().SetDelay(knob.GetValue());
+                    this.zone.GetKeyRange().Curve = knob.GetValue();
                     type = RenderScope.Both;
                 }
                 else if (knob == this.sampleStartKnob)
@@ -716,7 +713,7 @@ namespace Acoustics
         {
             // Zero reads as 0 without touching RateTable. Any other value indexes it directly, so
             // the table must cover the knob range. A table entry of 44100 shows as 1 second.
-            float num = (e.GetValue() == 0) ? 0.0F : (float)this.zone.GetKeyRange().RateTable[e.GetValue()];
+            float num = (e.GetValue() == 0) ? 0.0F : (float)this.zone.GetKeyRange().Coefficients[e.GetValue()];
             e.SetText(string.Format(StringResources.GetText142(), (float) (num / 44100f)));
         }
 
@@ -750,15 +747,15 @@ namespace Acoustics
             // Recalculate keeps it current while playing.
             if (this.playbackState != PlaybackState.Playing)
             {
-                this.waveView.SetPlaybackData(this.previewBuffer);
+                this.waveView.SetEnvelope(this.previewBuffer);
                 this.playbackState = PlaybackState.Playing;
             }
-            this.waveView.SetPlaying(true);
+            this.waveView.FillEnabled = true;
         }
 
         private void OnPlayStop(object sender, EventArgs e)
         {
-            this.waveView.SetPlaying(false);
+            this.waveView.FillEnabled = false;
         }
 
         public void SetSelectedEntry(Sample value)
@@ -1042,7 +1039,7 @@ namespace Acoustics
             this.rate1Knob = new KnobControl();
             this.sampleStartKnob = new KnobControl();
             this.blockSizeKnob = new KnobControl();
-            this.waveView = new WaveView();
+            this.waveView = new WaveformView();
             this.loopGroupBox.SuspendLayout();
             ((ISupportInitialize)this.fadeUpDown).BeginInit();
             ((ISupportInitialize)this.endUpDown).BeginInit();
@@ -1188,7 +1185,7 @@ namespace Acoustics
             this.samplesGroupBox.TabStop = false;
             this.samplesGroupBox.Text = StringResources.GetText173();
             // moveDownButton
-            this.moveDownButton.Image = Icons.GetArrowDown();
+            this.moveDownButton.Image = Icons.LoadSecondaryBitmap;
             this.moveDownButton.Location = new Point(117, 121);
             this.moveDownButton.Name = StringResources.GetText174();
             this.moveDownButton.Size = new Size(24, 64);
@@ -1196,7 +1193,7 @@ namespace Acoustics
             this.moveDownButton.UseVisualStyleBackColor = true;
             this.moveDownButton.Click += new EventHandler(this.OnMoveDownClick);
             // moveUpButton
-            this.moveUpButton.Image = Icons.GetArrowUp();
+            this.moveUpButton.Image = Icons.LoadTertiaryBitmap;
             this.moveUpButton.Location = new Point(117, 51);
             this.moveUpButton.Name = StringResources.GetText175();
             this.moveUpButton.Size = new Size(24, 64);
@@ -1204,14 +1201,14 @@ namespace Acoustics
             this.moveUpButton.UseVisualStyleBackColor = true;
             this.moveUpButton.Click += new EventHandler(this.OnMoveUpClick);
             // removeButton
-            this.removeButton.Image = Icons.GetDelete();
+            this.removeButton.Image = Icons.LoadQuaternaryBitmap;
             this.removeButton.Location = new Point(86, 207);
             this.removeButton.Name = StringResources.GetText176();
             this.removeButton.Size = new Size(24, 24);
             this.removeButton.TabIndex = 41;
             this.removeButton.Click += new EventHandler(this.OnRemoveClick);
             // addButton
-            this.addButton.Image = Icons.GetAdd();
+            this.addButton.Image = Icons.LoadPrimaryBitmap;
             this.addButton.Location = new Point(56, 207);
             this.addButton.Name = StringResources.GetText177();
             this.addButton.Size = new Size(24, 24);
@@ -1260,6 +1257,8 @@ namespace Acoustics
             this.level4Knob.Text = StringResources.GetText182();
             this.level4Knob.SetUnit(null);
             this.level4Knob.SetValue(0);
+            this.level4Knob.AddValueChanged(new EventHandler(this.OnKnobValueChanged));
+            this.level4Knob.AddFormatValue(new EventHandler<KnobControl.FormatEventArgs>(this.FormatLevel));
             this.level4Knob.Visible = false;
             // level3Knob
             this.level3Knob.SetTitle(StringResources.GetText183());
@@ -1276,6 +1275,8 @@ namespace Acoustics
             this.level3Knob.Text = StringResources.GetText184();
             this.level3Knob.SetUnit(null);
             this.level3Knob.SetValue(0);
+            this.level3Knob.AddValueChanged(new EventHandler(this.OnKnobValueChanged));
+            this.level3Knob.AddFormatValue(new EventHandler<KnobControl.FormatEventArgs>(this.FormatLevel));
             // delayKnob
             this.delayKnob.SetTitle(StringResources.GetText185());
             this.delayKnob.SetLabelSize(10);
@@ -1291,6 +1292,7 @@ namespace Acoustics
             this.delayKnob.Text = StringResources.GetText186();
             this.delayKnob.SetUnit(null);
             this.delayKnob.SetValue(0);
+            this.delayKnob.AddValueChanged(new EventHandler(this.OnKnobValueChanged));
             // rate4Knob
             this.rate4Knob.SetTitle(StringResources.GetText187());
             this.rate4Knob.SetLabelSize(10);
@@ -1306,6 +1308,8 @@ namespace Acoustics
             this.rate4Knob.Text = StringResources.GetText188();
             this.rate4Knob.SetUnit(null);
             this.rate4Knob.SetValue(0);
+            this.rate4Knob.AddValueChanged(new EventHandler(this.OnKnobValueChanged));
+            this.rate4Knob.AddFormatValue(new EventHandler<KnobControl.FormatEventArgs>(this.FormatReleaseTime));
             // rate3Knob
             this.rate3Knob.SetTitle(StringResources.GetText189());
             this.rate3Knob.SetLabelSize(10);
@@ -1321,6 +1325,8 @@ namespace Acoustics
             this.rate3Knob.Text = StringResources.GetText190();
             this.rate3Knob.SetUnit(null);
             this.rate3Knob.SetValue(0);
+            this.rate3Knob.AddValueChanged(new EventHandler(this.OnKnobValueChanged));
+            this.rate3Knob.AddFormatValue(new EventHandler<KnobControl.FormatEventArgs>(this.FormatDecayTime));
             // rate2Knob
             this.rate2Knob.SetTitle(StringResources.GetText191());
             this.rate2Knob.SetLabelSize(10);
@@ -1336,6 +1342,8 @@ namespace Acoustics
             this.rate2Knob.Text = StringResources.GetText192();
             this.rate2Knob.SetUnit(null);
             this.rate2Knob.SetValue(0);
+            this.rate2Knob.AddValueChanged(new EventHandler(this.OnKnobValueChanged));
+            this.rate2Knob.AddFormatValue(new EventHandler<KnobControl.FormatEventArgs>(this.FormatAttackTime));
             // level2Knob
             this.level2Knob.SetTitle(StringResources.GetText193());
             this.level2Knob.SetLabelSize(10);
@@ -1351,6 +1359,8 @@ namespace Acoustics
             this.level2Knob.Text = StringResources.GetText194();
             this.level2Knob.SetUnit(null);
             this.level2Knob.SetValue(3);
+            this.level2Knob.AddValueChanged(new EventHandler(this.OnKnobValueChanged));
+            this.level2Knob.AddFormatValue(new EventHandler<KnobControl.FormatEventArgs>(this.FormatLevel));
             // level1Knob
             this.level1Knob.SetTitle(StringResources.GetText195());
             this.level1Knob.SetLabelSize(10);
@@ -1366,6 +1376,8 @@ namespace Acoustics
             this.level1Knob.Text = StringResources.GetText196();
             this.level1Knob.SetUnit(null);
             this.level1Knob.SetValue(0);
+            this.level1Knob.AddValueChanged(new EventHandler(this.OnKnobValueChanged));
+            this.level1Knob.AddFormatValue(new EventHandler<KnobControl.FormatEventArgs>(this.FormatLevel));
             // rate1Knob
             this.rate1Knob.SetTitle(StringResources.GetText197());
             this.rate1Knob.SetLabelSize(10);
@@ -1381,6 +1393,8 @@ namespace Acoustics
             this.rate1Knob.Text = StringResources.GetText198();
             this.rate1Knob.SetUnit(null);
             this.rate1Knob.SetValue(0);
+            this.rate1Knob.AddValueChanged(new EventHandler(this.OnKnobValueChanged));
+            this.rate1Knob.AddFormatValue(new EventHandler<KnobControl.FormatEventArgs>(this.FormatRate));
             // sampleStartKnob
             this.sampleStartKnob.SetTitle(StringResources.GetText199());
             this.sampleStartKnob.SetLabelSize(10);
@@ -1414,15 +1428,18 @@ namespace Acoustics
             this.blockSizeKnob.SetValue(0);
             this.blockSizeKnob.AddValueChanged(new EventHandler(this.OnKnobValueChanged));
             // waveView
-            this.waveView.SetGridColor(Color.DimGray);
-            this.waveView.SetSelectionColor(Color.FromArgb(160, 70, 130, 180));
+            this.waveView.GridColor = Color.DimGray;
+            this.waveView.FillColor = Color.FromArgb(160, 70, 130, 180);
             this.waveView.Location = new Point(0, 0);
             this.waveView.Name = StringResources.GetText205();
-            this.waveView.SetPlaying(false);
+            this.waveView.FillEnabled = false;
             this.waveView.Size = new Size(498, 213);
             this.waveView.TabIndex = 0;
             this.waveView.Text = StringResources.GetText205();
-            this.waveView.SetWaveColor(Color.FromArgb(180, 25, 130));
+            this.waveView.LineColor = Color.FromArgb(180, 25, 130);
+            this.waveView.MouseDown += new MouseEventHandler(this.OnPlayStart);
+            this.waveView.MouseUp += new MouseEventHandler(this.OnPlayStop);
+            this.waveView.DoubleClick += new EventHandler(this.OnActivate);
             // PatchEditor
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;

@@ -76,10 +76,10 @@ namespace Acoustics {
             float releaseLength = this.Rate4 > 0 ? (float)System.Math.Round((double)(1763.5f * (float)System.Math.Exp((double)(0.0837f * this.Rate4)))) : 0f;
             // Release always lasts at least 5170 samples, even when Rate4 is 0.
             releaseLength += 5170f;
-            float attackLevel = global::a.SampleMath.rn((128 - this.Level1) / 127f) / -42.08f;
+            float attackLevel = global::a.SampleMath.ToDecibels((128 - this.Level1) / 127f) / -42.08f;
             // Level2 is clamped to at least 3 before conversion.
-            float decayLevel = global::a.SampleMath.rn((128 - System.Math.Max(this.Level2, 3)) / 127f) / -42.08f;
-            float sustainLevel = global::a.SampleMath.rn((128 - this.Level3) / 127f) / -42.08f;
+            float decayLevel = global::a.SampleMath.ToDecibels((128 - System.Math.Max(this.Level2, 3)) / 127f) / -42.08f;
+            float sustainLevel = global::a.SampleMath.ToDecibels((128 - this.Level3) / 127f) / -42.08f;
             // Curve 0 gives steepness 5, the same steepness the release uses. Curve 127 gives 15.
             float riseCurve = this.Curve / 12.7f + 5f;
             // Sustain fills whatever the other phases leave of the requested length and is clamped

@@ -41,7 +41,7 @@ namespace Acoustics
 			{
 				// scale is 2 to the power of bits, and the step size is 1 / scale. For example, 8
 				// bits gives a scale of 256. The default of 65536 matches 16 bits.
-				bits = BinaryUtil.A(value, 1, 16);
+				bits = BinaryUtil.Clamp(value, 1, 16);
 				scale = 1 << bits;
 			}
 		}

@@ -374,8 +374,8 @@ namespace Acoustics
                 double ratio = 8192.0 / (double)sampleRate;
                 if (ratio < 0.5)
                 {
-                    filter = new BiquadFilter(BiquadFilter.cv.d, ratio, 0.70700001716613770, 0.0);
-                    filter.A();
+                    filter = new BiquadFilter(BiquadFilter.BandType.HighShelf, ratio, 0.70700001716613770, 0.0);
+                    filter.Advance();
                 }
             }
             float peak = 0f;
@@ -385,6 +385,7 @@ namespace Acoustics
                 for (int i = 0; i < copy.Length; i++)
                 {
                     peak = System.Math.Max(System.Math.Abs(copy[i]), peak);
+                    copy[i] = filter.Process(copy[i]);
                     filteredPeak = System.Math.Max(System.Math.Abs(copy[i]), filteredPeak);
                 }
             }

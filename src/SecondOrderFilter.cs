@@ -45,7 +45,7 @@ namespace Acoustics
 			sampleRate = inputSampleRate;
 			mode = filterFilterType;
 
-			if (mode == FilterMode.LowPass)
+			if (mode == FilterMode.HighPass)
 			{
 				// For example, a 1000 Hz cut-off at 44100 Hz gives a k of about 0.0714.
 				k = (float)Math.Tan(Math.PI * cutoff / sampleRate);
@@ -55,9 +55,9 @@ namespace Acoustics
 				a1 = 2 * (k * k - 1) * b0;
 				a2 = (1 - damping * k + k * k) * b0;
 			}
-			else if (mode == FilterMode.HighPass)
+			else if (mode == FilterMode.LowPass)
 			{
-				// Using the reciprocal lets the high-pass reuse the low-pass denominator form.
+				// Using the reciprocal lets the low-pass reuse the high-pass denominator form.
 				k = 1.0f / (float)Math.Tan(Math.PI * cutoff / sampleRate);
 				b0 = 1.0f / (1.0f + damping * k + k * k);
 				b1 = 2 * b0;

@@ -631,12 +631,12 @@ namespace Acoustics
                         // Only samples without a loop mode take memory in the layout. All except
                         // ping-pong samples get table rows, and ping-pong samples refer to a
                         // stored index instead.
-                        if (sample.loopPoint.GetMode() == Sample.LoopMode.None)
+                        if (sample.loopPoint.GetKind() == Sample.LoopMode.None)
                         {
                             layoutSamples.Add(sample);
                         }
 
-                        if (sample.loopPoint.GetMode() !=
+                        if (sample.loopPoint.GetKind() !=
                                         Sample.LoopMode.PingPong)
                         {
                             tableSamples.Add(sample);
@@ -649,12 +649,12 @@ namespace Acoustics
                     foreach (Sample sample in
                                     instrument.GetSecondaryZone().GetSamples())
                     {
-                        if (sample.loopPoint.GetMode() == Sample.LoopMode.None)
+                        if (sample.loopPoint.GetKind() == Sample.LoopMode.None)
                         {
                             layoutSamples.Add(sample);
                         }
 
-                        if (sample.loopPoint.GetMode() !=
+                        if (sample.loopPoint.GetKind() !=
                                         Sample.LoopMode.PingPong)
                         {
                             tableSamples.Add(sample);
@@ -680,7 +680,7 @@ namespace Acoustics
                 {
                     // A stored layout keeps only unlooped samples with no index, the same test
                     // that later decides whether audio data is written.
-                    if (sample.loopPoint.GetMode() == Sample.LoopMode.None &&
+                    if (sample.loopPoint.GetKind() == Sample.LoopMode.None &&
                                     sample.loopPoint.GetIndex()
                                     == -1)
                     {
@@ -764,15 +764,15 @@ namespace Acoustics
                     Zone zone = new Zone();
                     zone.SetTrigger(Polarity.Primary);
                     ProfileBuilder profile = new ProfileBuilder();
-                    profile.SetRate1(0);
-                    profile.SetLevel1(0);
-                    profile.SetRate2(0);
-                    profile.SetLevel2(0);
-                    profile.SetRate3(0);
-                    profile.SetLevel3(0);
-                    profile.SetRate4(0);
-                    profile.SetLevel4(0);
-                    profile.SetRelease(0);
+                    profile.Rate1 = 0;
+                    profile.Level1 = 0;
+                    profile.Rate2 = 0;
+                    profile.Level2 = 0;
+                    profile.Rate3 = 0;
+                    profile.Level3 = 0;
+                    profile.Rate4 = 0;
+                    profile.Level4 = 0;
+                    profile.Curve = 0;
                     zone.SetKeyRange(profile);
                     instrument.SetPrimaryZone(zone);
                 }
@@ -823,7 +823,7 @@ namespace Acoustics
                     {
                         if (i < zone.GetSamples().Count)
                         {
-                            writer.Write((zone.GetSamples()[i].loopPoint.GetMode() != Sample.LoopMode.PingPong)
+                            writer.Write((zone.GetSamples()[i].loopPoint.GetKind() != Sample.LoopMode.PingPong)
                                             ? ((byte)tableSamples.IndexOf(zone.GetSamples()[i]))
                                             : (byte)zone.GetSamples()[i].loopPoint.GetIndex());
                         }
@@ -841,19 +841,19 @@ namespace Acoustics
                         }
                     }
 
-                    writer.Write((byte)zone.GetKeyRange().GetRate1());
+                    writer.Write((byte)zone.GetKeyRange().Rate1);
                     writer.Write((byte)(127 -
-                                    zone.GetKeyRange().GetLevel1()));
-                    writer.Write((byte)zone.GetKeyRange().GetRate2());
+                                    zone.GetKeyRange().Level1));
+                    writer.Write((byte)zone.GetKeyRange().Rate2);
                     writer.Write((byte)(127 -
-                                    zone.GetKeyRange().GetLevel2()));
-                    writer.Write((byte)zone.GetKeyRange().GetRate3());
+                                    zone.GetKeyRange().Level2));
+                    writer.Write((byte)zone.GetKeyRange().Rate3);
                     writer.Write((byte)(127 -
-                                    zone.GetKeyRange().GetLevel3()));
-                    writer.Write((byte)zone.GetKeyRange().GetRate4());
+                                    zone.GetKeyRange().Level3));
+                    writer.Write((byte)zone.GetKeyRange().Rate4);
                     writer.Write((byte)(127 -
-                                    zone.GetKeyRange().GetLevel4()));
-                    writer.Write((byte)zone.GetKeyRange().GetRelease());
+                                    zone.GetKeyRange().Level4));
+                    writer.Write((byte)zone.GetKeyRange().Curve);
                 }
             }
 

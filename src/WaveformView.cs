@@ -254,10 +254,10 @@ namespace Acoustics
 					if (al >= ai || ap + 1 >= ad)
 					{
 						// fit the signal in our display
-						aj = BinaryUtil.A(aj, -1, 1);
+						aj = BinaryUtil.Clamp(aj, -1, 1);
 						PointF ar = new PointF(ao + am, af + aj * ag);
 
-						ak = BinaryUtil.A(ak, -1, 1);
+						ak = BinaryUtil.Clamp(ak, -1, 1);
 						PointF @as = new PointF(ao + am, af + ak * ag);
 
 						if (am != 0)
@@ -304,7 +304,7 @@ namespace Acoustics
 				int ax = ac ? ad - 1 - aw : aw;
 
 				// flip the wave, so it's properly drawn, hence the "-1"
-				float ay = BinaryUtil.A(ab[ax] * -1, -1, 1);
+				float ay = BinaryUtil.Clamp(ab[ax] * -1, -1, 1);
 				int az = aw * at * (ac ? -1 : 1);
 				PointF ba = new PointF(av + az, af + ay * ag);
 

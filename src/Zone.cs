@@ -108,13 +108,12 @@ namespace Acoustics
 					InstrumentChunk instrumentChunk = reader.dk().Find((RiffChunk chunk) => chunk.a() == StringResources.GetText5()) as InstrumentChunk;
 					// The instrument chunk value replaces the envelope only when it lies within 1
 					// to 127 and differs from the current one.
-					if (instrumentChunk != null && instrumentChunk.a() > 0 && instrumentChunk.a() < 128 && instrumentChunk.a() != sample.GetAmpEnvelope().jm)
+					if (instrumentChunk != null && instrumentChunk.a() > 0 && instrumentChunk.a() < 128 && instrumentChunk.a() != sample.GetAmpEnvelope().Note)
 					{
 						sample.SetAmpEnvelope(NoteConverter.A((int)instrumentChunk.a()));
 					}
-					// The rate is read from the same source it is compared with, so the resample
-					// branch is never taken.
-					int sampleRate = reader.a().d();
+					// Files at another rate are resampled to the 44100 Hz the editor renders at.
+					int sampleRate = 44100;
 					if (sampleRate != reader.a().d())
 					{
 						data = Resampler.Resample(data, reader.a().d(), sampleRate);
