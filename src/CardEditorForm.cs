@@ -465,7 +465,7 @@ namespace Acoustics
 
 			// The detail fields are reloaded only when the cached selection no longer matches the
 			// list box.
-			if (this.instruments.Count > 0 && this.selected != this.lbCards.SelectedItem)
+			if (this.selected != this.lbCards.SelectedItem)
 			{
 				this.ListIndexChanged_(this.lbCards, EventArgs.Empty);
 			}
