@@ -14,6 +14,8 @@ namespace a
 
 		private readonly SampleFormat format;
 
+		private List<RiffChunk> chunks;
+
 		/// <summary>
 		/// Opens the file; a file that is not a WAV file throws.
 		/// </summary>
@@ -67,11 +69,15 @@ namespace a
 
 		/// <summary>
 		/// The file's chunks other than fmt and data; smpl and inst chunks come as
-		/// <see cref="SamplerChunk"/> and <see cref="InstrumentChunk"/>.
+		/// <see cref="SamplerChunk"/> and <see cref="InstrumentChunk"/>. They are read once.
 		/// </summary>
 		public List<RiffChunk> dk()
 		{
-			List<RiffChunk> chunks = new List<RiffChunk>();
+			if (chunks != null)
+			{
+				return chunks;
+			}
+			chunks = new List<RiffChunk>();
 			foreach (NAudio.Wave.RiffChunk chunk in reader.ExtraChunks)
 			{
 				string id = chunk.IdentifierAsString;

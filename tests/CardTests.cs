@@ -23,7 +23,7 @@ namespace Acoustics.Tests
 		/// </summary>
 		private static void Save(CardEditorForm form, string path)
 		{
-			typeof(CardEditorForm).GetField("filePath", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(form, path);
+			Harness.Set(form, "filePath", path);
 			Harness.Get<Button>(form, "bnSave").PerformClick();
 		}
 
@@ -35,7 +35,7 @@ namespace Acoustics.Tests
 			Bank bank = Harness.Get<Bank>(form, "bank");
 			bank.Clear();
 			Assert.Equal(CardFile.CardLoadResult.Success, CardFile.Load(bank, path));
-			typeof(CardEditorForm).GetField("filePath", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(form, path);
+			Harness.Set(form, "filePath", path);
 			Harness.Call(form, "UpdateTitle");
 			Harness.Call(form, "UpdateList");
 		}

@@ -21,6 +21,11 @@ namespace Acoustics.Tests
 			return (T)owner.GetType().GetField(name, Any).GetValue(owner);
 		}
 
+		public static void Set(object owner, string name, object value)
+		{
+			owner.GetType().GetField(name, Any).SetValue(owner, value);
+		}
+
 		public static object Call(object owner, string name, params object[] args)
 		{
 			return owner.GetType().GetMethod(name, Any).Invoke(owner, args);
@@ -42,7 +47,7 @@ namespace Acoustics.Tests
 		/// </summary>
 		public static void Close(CardEditorForm form)
 		{
-			typeof(CardEditorForm).GetField("dirty", Any).SetValue(form, false);
+			Set(form, "dirty", false);
 			form.Close();
 			form.Dispose();
 		}
