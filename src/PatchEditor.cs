@@ -504,11 +504,11 @@ namespace Acoustics
             if (((this.selectedEntry != null) && !this.updating) && ((down = sender as NumericUpDown) != null))
             {
                 bool ad = this.snapCheckBox.Checked;
-                // ActiveControl is the up-down's inner edit box. ae is true when the new Value is
-                // above the number in that box's text, and af is true when the two are equal. This
-                // text is read with int.Parse and must hold a plain integer.
-                bool ae = down.Value > int.Parse(down.ActiveControl.Text);
-                bool af = down.Value == int.Parse(down.ActiveControl.Text);
+                // The up-down's Text is its edit text, still the number shown before this change.
+                // ae is true when the new Value is above that number, and af is true when the two
+                // are equal. This text is read with int.Parse and must hold a plain integer.
+                bool ae = down.Value > int.Parse(down.Text);
+                bool af = down.Value == int.Parse(down.Text);
                 // Set before the Value writes below so they do not re-enter this handler.
                 this.updating = true;
                 if (down == this.startUpDown)

@@ -87,12 +87,20 @@ namespace Acoustics.Tests
 			Sample sample = Selected().GetPrimaryZone().GetSamples()[0];
 			Harness.Get<CheckBox>(zone1, "linkCheckBox").Checked = true;
 			NumericUpDown end = Harness.Get<NumericUpDown>(zone1, "endUpDown");
-			end.Focus();
+			// The arrows are clicked without focusing the box, as a mouse click on them does.
 			end.UpButton();
 			Assert.Equal(4001, sample.GetLoopSettings().GetEnd());
 			Assert.Equal(16001, sample.GetLoopSettings().GetFadeLength());
 			Assert.Equal(16001, Harness.Get<NumericUpDown>(zone1, "fadeUpDown").Value);
+			Assert.Equal(System.Drawing.Color.Green, end.ForeColor);
+
+			Harness.Get<CheckBox>(zone1, "linkCheckBox").Checked = false;
+			end.DownButton();
+			Assert.Equal(4000, sample.GetLoopSettings().GetEnd());
+			Assert.Equal(16001, sample.GetLoopSettings().GetFadeLength());
+			Assert.Equal(System.Drawing.Color.Red, end.ForeColor);
 		}
+
 		[Fact]
 		public void SampleSettingsReachTheSampleTable()
 		{
