@@ -949,6 +949,13 @@ namespace Acoustics
                         {
                             flag = true;
                         }
+                        else
+                        {
+                            // Rendered at 44100 Hz from its source as UpdateList renders every entry,
+                            // so the memory count and the card image hold its data.
+                            Sample added = this.zone.GetSamples()[this.zone.GetSamples().Count - 1];
+                            added.CopyAndScale(0xac44, this.GetSource().FindOriginal(added));
+                        }
                     }
                 }
                 // Rebuilds the bound list from the zone before the sample controls refresh.

@@ -43,7 +43,9 @@ namespace Acoustics.Tests
 		{
 			CardEditorForm form = Harness.Start();
 			Harness.Get<Button>(form, "bnAdd").PerformClick();
-			Harness.Drop(Harness.Get<PatchEditor>(form, "gfSample1"), Harness.Wav(folder, "tone.wav", Harness.Tone(440, 44100, 30000)));
+			// Only the first of the dropped samples is selected; each is rendered when it is added.
+			Harness.Drop(Harness.Get<PatchEditor>(form, "gfSample1"), Harness.Wav(folder, "tone.wav", Harness.Tone(440, 44100, 30000)),
+				Harness.Wav(folder, "fast.wav", Harness.Tone(440, 48000, 14400), rate: 48000), Harness.Wav(folder, "bytes.wav", Harness.Tone(220, 44100, 17640), bits: 8));
 			return form;
 		}
 
@@ -57,6 +59,7 @@ namespace Acoustics.Tests
 				Button send = Harness.Get<Button>(form, "bnSend");
 				Assert.Empty(devices.Items);
 				Assert.False(send.Enabled);
+				Assert.Equal((12288 + 30000 + 13230 + 17640).ToString(), Harness.Get<Label>(form, "lbUsed").Text);
 				string device = Path.Combine(usb, "0483-a2a1-0001");
 				Directory.CreateDirectory(device);
 				Assert.True(WaitFor(() => devices.Items.Count == 1 && send.Enabled));
