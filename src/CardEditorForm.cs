@@ -469,6 +469,8 @@ namespace Acoustics
 			{
 				this.ListIndexChanged_(this.lbCards, EventArgs.Empty);
 			}
+			// The controls follow the card's lock even when the selection stays the same.
+			this.UpdateUi();
 
 			foreach (Instrument firm in this.instruments)
 			{

@@ -236,6 +236,9 @@ namespace Acoustics.Tests
 		public void LockedCardOpensReadOnly()
 		{
 			Bank bank = new Bank();
+			// With two instruments the opened list is left with nothing selected, so New changes
+			// no selection.
+			bank.GetInstruments().Add(new Instrument());
 			bank.GetInstruments().Add(new Instrument());
 			bank.SetLocked(true);
 			string path = Path.Combine(folder, "locked" + CardFile.Extension);
@@ -249,6 +252,12 @@ namespace Acoustics.Tests
 				Assert.False(Harness.Get<Button>(form, "bnSave").Enabled);
 				Assert.False(Harness.Get<TextBox>(form, "tbName").Enabled);
 				Assert.False(Harness.Get<Button>(form, "bnAdd").Enabled);
+
+				Harness.Get<Button>(form, "bnNew").PerformClick();
+				AddInstrument(form, "A");
+				Assert.Equal(new[] { "A" }, Names(form));
+				Assert.False(Harness.Get<Label>(form, "lbImportant").Visible);
+				Assert.True(Harness.Get<Button>(form, "bnSaveAs").Enabled);
 			}
 			finally
 			{
