@@ -1449,7 +1449,7 @@ namespace Acoustics
             this.waveView.DoubleClick += new EventHandler(this.OnActivate);
             // PatchEditor
             this.AutoScaleDimensions = new SizeF(6f, 13f);
-            this.AutoScaleMode = AutoScaleMode.Font;
+            this.AutoScaleMode = AutoScaleMode.Inherit;
             this.Controls.Add(this.envelopeGroupBox);
             this.Controls.Add(this.keyGroupBox);
             this.Controls.Add(this.loopGroupBox);

@@ -23,6 +23,17 @@ namespace Acoustics.Tests
 				Assert.NotNull(Harness.Get<ListBox>(form, "lbCards").DataSource);
 				Assert.Equal(2, Harness.Get<TabControl>(form, "tcSamples").TabPages.Count);
 				Assert.Equal(string.Format(StringResources.GetText38(), "Acoustics" + StringResources.GetText20() + "1.0.0", StringResources.GetText36(), string.Empty), form.Text);
+				// Each zone editor is scaled as a whole with the window, so its tab shows all its parts.
+				foreach (PatchEditor zone in new[] { Harness.Get<PatchEditor>(form, "gfSample1"), Harness.Get<PatchEditor>(form, "gfSample2") })
+				{
+					foreach (Control part in zone.Controls)
+					{
+						System.Drawing.Rectangle shown = part.Bounds;
+						Assert.True(zone.ClientRectangle.Contains(shown), part.Name);
+						shown.Offset(zone.Location);
+						Assert.True(zone.Parent.ClientRectangle.Contains(shown), part.Name);
+					}
+				}
 			}
 			finally
 			{
