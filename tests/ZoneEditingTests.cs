@@ -145,10 +145,10 @@ namespace Acoustics.Tests
 		private static byte[] Previewed(CardEditorForm form, out short peak)
 		{
 			Harness.Get<Button>(form, "bnPreview").PerformClick();
-			Stream stream = Harness.Get<SoundPlayer>(form, "player").Stream;
-			byte[] wav = new byte[stream.Length];
-			stream.Position = 0;
-			stream.Read(wav, 0, wav.Length);
+			// Mono's player reads the stream on a thread of its own, so its bytes are taken
+			// without touching its position.
+			WaveStream stream = (WaveStream)Harness.Get<SoundPlayer>(form, "player").Stream;
+			byte[] wav = ((MemoryStream)stream.InnerStream).ToArray();
 			peak = 0;
 			for (int i = 44; i + 1 < wav.Length; i += 2)
 			{
