@@ -1112,6 +1112,7 @@ namespace Acoustics
 			this.cbDevices.Name = StringResources.GetText46();
 			this.cbDevices.Size = new System.Drawing.Size(136, 21);
 			this.cbDevices.TabIndex = 32;
+			this.cbDevices.SelectedIndexChanged += new System.EventHandler(this.DevicesIndexChanged_);
 			// 
 			// pbSend
 			// 

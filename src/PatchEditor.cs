@@ -340,6 +340,7 @@ namespace Acoustics
             }
             else
             {
+                this.selectedEntry = this.sampleListBox.SelectedItem as Sample;
                 this.UpdateSampleControls();
             }
         }

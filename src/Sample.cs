@@ -260,6 +260,7 @@ namespace Acoustics
         public void SetSamples(float[] value)
         {
             samples = value;
+            SetCrossings(null);
             // Only sample replacement raises a change notification here; the other setters change
             // state silently.
             OnPropertyChanged(StringResources.GetText137());
@@ -304,6 +305,7 @@ namespace Acoustics
         /// </summary>
         public void CopyAndScale(int slot, Sample source)
         {
+            SetCrossings(null);
             if (source != null && source.GetSamples() != null)
             {
                 int length = source.GetSamples().Length;
@@ -520,8 +522,7 @@ namespace Acoustics
         {
             if (snapToCrossing)
             {
-                // Crossings are computed once and cached; they are not recomputed when samples
-                // change.
+                // Crossings are computed once and cached until the samples change.
                 if (GetCrossings() == null)
                 {
                     FindZeroCrossings();

@@ -137,8 +137,9 @@ namespace Acoustics
             worker.ReportProgress(0);
 
             // Without a selected preset the transfer ends with a false result before any device
-            // access.
-            if (SelectedPreset == null)
+            // access. The preset is read once, so a selection changed meanwhile can't take over.
+            Preset preset = SelectedPreset;
+            if (preset == null)
             {
                 e.Result = false;
                 return;
@@ -149,8 +150,8 @@ namespace Acoustics
                 // Receive requests do nothing here and still report true.
                 if (request.Kind == TransferKind.Send)
                 {
-                    SelectedPreset.Open(1, 5000);
-                    SelectedPreset.SendCommand(false,
+                    preset.Open(1, 5000);
+                    preset.SendCommand(false,
                                        2, 0, 0, null);
 
                     // Only whole 8192-byte chunks are sent; a trailing partial chunk is never
@@ -161,7 +162,7 @@ namespace Acoustics
                     {
                         byte[] buffer = new byte[chunkSize];
                         Array.Copy(request.data, chunk * chunkSize, buffer, 0, chunkSize);
-                        SelectedPreset.SendData(1,
+                        preset.SendData(1,
                                         buffer);
 
                         ChunkInfo info = new ChunkInfo()
@@ -170,7 +171,7 @@ namespace Acoustics
                                         info);
                     }
 
-                    SelectedPreset.SendCommand(false, 3,
+                    preset.SendCommand(false, 3,
                                         0, 0, null);
                 }
             }
@@ -602,8 +603,15 @@ namespace Acoustics
             header[0x20] = (byte)bank.GetInstrumentCount();
 
             // The header is stored in the inverse layout so that the final Interleave pass puts it
-            // back in plain byte order. When interleave is off, it stays scrambled in the output.
-            Deinterleave(header, image);
+            // back in plain byte order. When interleave is off, it is written plain.
+            if (interleave)
+            {
+                Deinterleave(header, image);
+            }
+            else
+            {
+                Array.Copy(header, image, header.Length);
+            }
 
             // Write bank info
             writer.BaseStream.Position = (0x80);

@@ -37,7 +37,7 @@ namespace Acoustics
 		/// </summary>
 		/// <param name="data">The audio buffer - floating point format.</param>
 		/// <param name="sampleRate">Sampling frequency.</param>
-		/// <param name="bitsPerSample">Bits per sample.</param>
+		/// <param name="bitsPerSample">Bits per sample; the data and its header are always 16-bit.</param>
 		/// <param name="numChannels">Number of channels, usually 1 or 2.</param>
 		public WaveStream(float[] data, int sampleRate, int bitsPerSample, int numChannels)
 		{
@@ -48,19 +48,18 @@ namespace Acoustics
 			wfx.Envelope = Stage.Pos1;
 			wfx.LoopEnd = numChannels;
 			wfx.Pan = sampleRate;
-			// For example, 44100 Hz, 16-bit mono gives a byte rate of 88200 and a block align of
-			// 2.
-			wfx.StartIndex = sampleRate * bitsPerSample * numChannels / 8;
-			wfx.LoopStart = bitsPerSample * numChannels / 8;
-			wfx.EndIndex = bitsPerSample;
+			// The header describes the 16-bit data written below. For example, 44100 Hz mono gives
+			// a byte rate of 88200 and a block align of 2.
+			wfx.StartIndex = sampleRate * 16 * numChannels / 8;
+			wfx.LoopStart = 16 * numChannels / 8;
+			wfx.EndIndex = 16;
 
 			BinaryWriter bw = new BinaryWriter(InnerStream);
 			// BinaryWriter writes little-endian, and these ASCII characters encode to one byte
 			// each.
 			bw.Write(new char[4] { 'R', 'I', 'F', 'F' }); // ASCII
-			// The data size counts two bytes per float value, whatever bitsPerSample says. For
-			// example, 1000 values give 2000 bytes. The converted buffer must hold at least this
-			// many.
+			// The data size counts two bytes per float value. For example, 1000 values give 2000
+			// bytes. The converted buffer must hold at least this many.
 			int sizeOfData = data.Length * 2; // Int16 has 2 bytes.
 			// The RIFF size leaves out its own 8-byte header. 36 is 4 for "WAVE", 24 for the fmt
 			// chunk and 8 for the data header, so 2000 bytes of data give 2036.

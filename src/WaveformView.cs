@@ -121,6 +121,11 @@ namespace Acoustics
 					waveformPath.Dispose();
 					waveformPath = null;
 				}
+				if (envelopePath != null)
+				{
+					envelopePath.Dispose();
+					envelopePath = null;
+				}
 			}
 			base.Dispose(aa);
 		}
@@ -133,6 +138,7 @@ namespace Acoustics
 		    // envelopePath.
 		    BuildPath(envelopePath, envelope);
 		    BuildPath(envelopePath, envelope, true);
+			Invalidate();
 		}
 
 		protected override void OnPaint(PaintEventArgs aa)
@@ -178,7 +184,7 @@ namespace Acoustics
 
 		/// <summary>
 		/// With ac false the path is reset first. With ac true the trace is appended mirrored and
-		/// reversed. A null or empty array leaves the path empty or unchanged.
+		/// reversed. A null array or one of fewer than two values leaves the path empty or unchanged.
 		/// </summary>
 		private void BuildPath(GraphicsPath aa, float[] ab, bool ac = false)
 		{
@@ -187,7 +193,7 @@ namespace Acoustics
 				aa.Reset();
 			}
 
-			if (ab == null || ab.Length < 1)
+			if (ab == null || ab.Length < 2)
 			{
 				return;
 			}

@@ -88,6 +88,28 @@ namespace Acoustics.Tests
 		}
 
 		[Fact]
+		public void SendGoesToTheDeviceChosenInTheList()
+		{
+			Directory.CreateDirectory(Path.Combine(usb, "0483-a2a1-0001"));
+			Directory.CreateDirectory(Path.Combine(usb, "0483-a2a1-0002"));
+			CardEditorForm form = StartWithInstrument();
+			try
+			{
+				Button send = Harness.Get<Button>(form, "bnSend");
+				Harness.Get<ComboBox>(form, "cbDevices").SelectedIndex = 1;
+				send.PerformClick();
+				Assert.True(WaitFor(() => send.Enabled));
+
+				Assert.True(File.Exists(Path.Combine(usb, "0483-a2a1-0002", "data.bin")));
+				Assert.False(File.Exists(Path.Combine(usb, "0483-a2a1-0001", "data.bin")));
+			}
+			finally
+			{
+				Harness.Close(form);
+			}
+		}
+
+		[Fact]
 		public void TransferToAGoneDeviceShowsTheFailure()
 		{
 			Directory.CreateDirectory(Path.Combine(usb, "0483-a2a1-0002"));
@@ -125,8 +147,9 @@ namespace Acoustics.Tests
 			Assert.True(BankWriter.WriteBank(bank, plain, false));
 			Assert.True(BankWriter.WriteBank(bank, interleaved, true));
 
-			// The header comes out in plain order only after interleaving.
+			// The header comes out in plain order, interleaved or not.
 			Assert.Equal(BinaryUtil.ToFixedBytes(App.Localization.StringResources.GetText11(), 12), Slice(interleaved, 0, 12));
+			Assert.Equal(Slice(interleaved, 0, 0x21), Slice(plain, 0, 0x21));
 			Assert.Equal("Card            ", Encoding.ASCII.GetString(interleaved, 0x10, 16));
 			Assert.Equal(1, interleaved[0x20]);
 			// Bank info, then the unknown segment of 0xFF.

@@ -142,6 +142,33 @@ namespace Acoustics.Tests
 			Assert.Equal((12288 + 20000 + 500).ToString(), Harness.Get<Label>(form, "lbUsed").Text);
 		}
 
+		[Fact]
+		public void AnEmptyZoneLeavesTheLastSampleAlone()
+		{
+			Sample sample = Selected().GetPrimaryZone().GetSamples()[0];
+			Harness.Get<Button>(form, "bnAdd").PerformClick();
+			Assert.NotSame(sample, Harness.Get<Sample>(zone1, "selectedEntry"));
+
+			Harness.Get<KnobControl>(zone1, "blockSizeKnob").SetValue(20);
+			Assert.Equal(64, sample.GetBlockSize());
+		}
+
+		[Fact]
+		public void WaveViewRedrawsWhenResized()
+		{
+			WaveformView view = Harness.Get<WaveformView>(zone1, "waveView");
+			int paints = 0;
+			view.Update();
+			view.Paint += (sender, e) => paints++;
+			view.Height -= 20;
+			view.Update();
+			Assert.NotEqual(0, paints);
+
+			// A single value has no line to draw, at any size.
+			view.SetWaveform(new float[] { 0.5f });
+			view.Height += 20;
+		}
+
 		private static byte[] Previewed(CardEditorForm form, out short peak)
 		{
 			Harness.Get<Button>(form, "bnPreview").PerformClick();
