@@ -28,7 +28,7 @@ namespace Acoustics
 		/// <summary>
 		/// The text cut to at most length characters; null stays null.
 		/// </summary>
-		public static string A(string text, int length)
+		public static string Truncate(string text, int length)
 		{
 			if (text == null || text.Length <= length)
 			{
@@ -40,7 +40,7 @@ namespace Acoustics
 		/// <summary>
 		/// 16-bit little-endian PCM bytes of the first count values, each clamped to [-1, 1].
 		/// </summary>
-		public static byte[] A(float[] data, int count)
+		public static byte[] ToPcm16(float[] data, int count)
 		{
 			byte[] bytes = new byte[count * 2];
 			for (int i = 0; i < count; i++)
@@ -55,7 +55,7 @@ namespace Acoustics
 		/// <summary>
 		/// 16-bit values as floats in [-1, 1].
 		/// </summary>
-		public static float[] A(short[] data)
+		public static float[] ToFloats(short[] data)
 		{
 			float[] values = new float[data.Length];
 			for (int i = 0; i < data.Length; i++)
@@ -70,7 +70,7 @@ namespace Acoustics
 		/// </summary>
 		public static byte[] ToFixedBytes(string text, int length)
 		{
-			byte[] bytes = Encoding.ASCII.GetBytes(A((text ?? string.Empty).PadRight(length), length));
+			byte[] bytes = Encoding.ASCII.GetBytes(Truncate((text ?? string.Empty).PadRight(length), length));
 			return bytes;
 		}
 

@@ -69,9 +69,9 @@ namespace Acoustics
 			}
 			set
 			{
-				// Names go through BinaryUtil.A with 10, a different value from the 16 used for
+				// Names go through BinaryUtil.Truncate with 10, a different value from the 16 used for
 				// sample names, before comparing.
-				string text = BinaryUtil.A(value, 10);
+				string text = BinaryUtil.Truncate(value, 10);
 				if (this.name != text)
 				{
 					this.name = text;

@@ -50,7 +50,7 @@ namespace Acoustics
 				filteredArraySample[i] = (short)y;
 			}
 
-			return BinaryUtil.A(filteredArraySample);
+			return BinaryUtil.ToFloats(filteredArraySample);
 		}
 
 

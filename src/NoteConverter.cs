@@ -32,14 +32,6 @@ namespace a
 		}
 
 		/// <summary>
-		/// The note for a number, as <see cref="GetNote"/>.
-		/// </summary>
-		public static Envelope A(int number)
-		{
-			return GetNote(number);
-		}
-
-		/// <summary>
 		/// All notes in number order, the index being the number.
 		/// </summary>
 		public static Envelope[] GetNoteNames()

@@ -18,7 +18,7 @@ namespace a
 		/// <summary>
 		/// The chunk id.
 		/// </summary>
-		public string a(){return id;}
+		public string GetId(){return id;}
 	}
 
 	/// <summary>
@@ -50,12 +50,12 @@ namespace a
 		/// <summary>
 		/// The MIDI unity note.
 		/// </summary>
-		public int ed(){return unityNote;}
+		public int GetUnityNote(){return unityNote;}
 
 		/// <summary>
 		/// The loops, in file order.
 		/// </summary>
-		public List<SampleLoop> F(){return loops;}
+		public List<SampleLoop> GetLoops(){return loops;}
 	}
 
 	/// <summary>
@@ -79,17 +79,17 @@ namespace a
 		/// <summary>
 		/// The loop type: 0 forward, 1 alternating, 2 backward.
 		/// </summary>
-		public int a(){return type;}
+		public int GetLoopType(){return type;}
 
 		/// <summary>
 		/// The first frame of the loop.
 		/// </summary>
-		public int ek(){return start;}
+		public int GetStart(){return start;}
 
 		/// <summary>
 		/// The last frame of the loop.
 		/// </summary>
-		public int b(){return end;}
+		public int GetEnd(){return end;}
 	}
 
 	/// <summary>
@@ -109,6 +109,6 @@ namespace a
 		/// <summary>
 		/// The unshifted note.
 		/// </summary>
-		public new byte a(){return unshiftedNote;}
+		public byte GetUnshiftedNote(){return unshiftedNote;}
 	}
 }

@@ -162,9 +162,9 @@ namespace Acoustics
             }
             set
             {
-                // The name is passed through BinaryUtil.A with 16 before comparing, so a change
+                // The name is passed through BinaryUtil.Truncate with 16 before comparing, so a change
                 // event fires only when the processed name differs.
-                string text = BinaryUtil.A(value, 16);
+                string text = BinaryUtil.Truncate(value, 16);
                 if (name != text)
                 {
                     name = text;
@@ -393,7 +393,7 @@ namespace Acoustics
             }
             else
             {
-                peak = SampleMath.A(copy);
+                peak = SampleMath.GetPeak(copy);
                 filteredPeak = peak;
             }
             if (peak < float.Epsilon)
@@ -588,8 +588,8 @@ namespace Acoustics
             name = StringResources.GetText138();
             loopSettings = new Sample.LoopSettings();
             loopEnabled = true;
-            ampEnvelope = NoteConverter.A(64);
-            filterEnvelope = NoteConverter.A(64);
+            ampEnvelope = NoteConverter.GetNote(64);
+            filterEnvelope = NoteConverter.GetNote(64);
             blockSize = 64;
             decay = 0.98f;
             samples = new float[0];

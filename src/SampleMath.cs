@@ -10,7 +10,7 @@ namespace a
 		/// <summary>
 		/// The peak magnitude of the data.
 		/// </summary>
-		public static float A(float[] data)
+		public static float GetPeak(float[] data)
 		{
 			float peak = 0f;
 			foreach (float value in data)

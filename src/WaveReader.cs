@@ -28,12 +28,12 @@ namespace a
 		/// <summary>
 		/// The file's format.
 		/// </summary>
-		public SampleFormat a(){return format;}
+		public SampleFormat GetFormat(){return format;}
 
 		/// <summary>
 		/// The number of frames in the file.
 		/// </summary>
-		public int B()
+		public int GetFrameCount()
 		{
 			return (int)(reader.Length / reader.WaveFormat.BlockAlign);
 		}
@@ -42,7 +42,7 @@ namespace a
 		/// Reads count frames from frame start, each the mean of its channels; returns the number
 		/// of frames read, and data holds exactly that many.
 		/// </summary>
-		public int dk(out float[] data, int start, int count)
+		public int ReadFrames(out float[] data, int start, int count)
 		{
 			int channels = reader.WaveFormat.Channels;
 			reader.Position = (long)start * reader.WaveFormat.BlockAlign;
@@ -71,7 +71,7 @@ namespace a
 		/// The file's chunks other than fmt and data; smpl and inst chunks come as
 		/// <see cref="SamplerChunk"/> and <see cref="InstrumentChunk"/>. They are read once.
 		/// </summary>
-		public List<RiffChunk> dk()
+		public List<RiffChunk> GetChunks()
 		{
 			if (chunks != null)
 			{
@@ -122,11 +122,11 @@ namespace a
 		/// <summary>
 		/// The format tag: Pos1 for PCM, Pos3 for float.
 		/// </summary>
-		public Acoustics.Stage fm(){return tag;}
+		public Acoustics.Stage GetFormatTag(){return tag;}
 
 		/// <summary>
 		/// The sample rate in Hz.
 		/// </summary>
-		public int d(){return rate;}
+		public int GetSampleRate(){return rate;}
 	}
 }

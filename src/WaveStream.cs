@@ -80,7 +80,7 @@ namespace Acoustics
 			bw.Write(sizeOfData);
 
 			// Write the floating point audio as PCM audio (integer) in the stream.
-			bw.Write(BinaryUtil.A(data, data.Length), 0, sizeOfData);
+			bw.Write(BinaryUtil.ToPcm16(data, data.Length), 0, sizeOfData);
 
 			// The writer is not disposed, because that would close InnerStream. Rewinding lets
 			// readers start at the RIFF header.

@@ -72,51 +72,51 @@ namespace Acoustics
 				{
 					// Only the two format stages Pos1 and Pos3 are accepted; any other returns
 					// false before data is read.
-					if (reader.a().fm() != Stage.Pos1 && reader.a().fm() != Stage.Pos3)
+					if (reader.GetFormat().GetFormatTag() != Stage.Pos1 && reader.GetFormat().GetFormatTag() != Stage.Pos3)
 					{
 						return false;
 					}
 					float[] data;
-					if (reader.dk(out data, 0, reader.B()) <= 0)
+					if (reader.ReadFrames(out data, 0, reader.GetFrameCount()) <= 0)
 					{
 						return false;
 					}
-					float peak = SampleMath.A(data);
+					float peak = SampleMath.GetPeak(data);
 					bool hasLoop = false;
 					int loopEnd = 0;
 					int fadeLength = 0;
-					SamplerChunk samplerChunk = reader.dk().Find((RiffChunk chunk) => chunk.a() == StringResources.GetText3()) as SamplerChunk;
+					SamplerChunk samplerChunk = reader.GetChunks().Find((RiffChunk chunk) => chunk.GetId() == StringResources.GetText3()) as SamplerChunk;
 					if (samplerChunk != null)
 					{
 						// Sampler values outside 1 to 127 are ignored and the default envelope
 						// stays.
-						if (samplerChunk.ed() > 0 && samplerChunk.ed() < 128)
+						if (samplerChunk.GetUnityNote() > 0 && samplerChunk.GetUnityNote() < 128)
 						{
-							sample.SetAmpEnvelope(NoteConverter.A(samplerChunk.ed()));
+							sample.SetAmpEnvelope(NoteConverter.GetNote(samplerChunk.GetUnityNote()));
 						}
 						// Only the first loop is read, and only with type 0 or 2; type 0 maps to
 						// forward, 2 to backward.
-						if (samplerChunk.F().Count > 0 && (samplerChunk.F()[0].a() == 0 || samplerChunk.F()[0].a() == 2))
+						if (samplerChunk.GetLoops().Count > 0 && (samplerChunk.GetLoops()[0].GetLoopType() == 0 || samplerChunk.GetLoops()[0].GetLoopType() == 2))
 						{
 							hasLoop = true;
-							loopEnd = samplerChunk.F()[0].ek();
-							fadeLength = samplerChunk.F()[0].b();
+							loopEnd = samplerChunk.GetLoops()[0].GetStart();
+							fadeLength = samplerChunk.GetLoops()[0].GetEnd();
 							sample.SetLoopEnabled(true);
-							sample.SetLoopDirection((samplerChunk.F()[0].a() == 0) ? Sample.LoopDirection.Forward : Sample.LoopDirection.Backward);
+							sample.SetLoopDirection((samplerChunk.GetLoops()[0].GetLoopType() == 0) ? Sample.LoopDirection.Forward : Sample.LoopDirection.Backward);
 						}
 					}
-					InstrumentChunk instrumentChunk = reader.dk().Find((RiffChunk chunk) => chunk.a() == StringResources.GetText5()) as InstrumentChunk;
+					InstrumentChunk instrumentChunk = reader.GetChunks().Find((RiffChunk chunk) => chunk.GetId() == StringResources.GetText5()) as InstrumentChunk;
 					// The instrument chunk value replaces the envelope only when it lies within 1
 					// to 127 and differs from the current one.
-					if (instrumentChunk != null && instrumentChunk.a() > 0 && instrumentChunk.a() < 128 && instrumentChunk.a() != sample.GetAmpEnvelope().Note)
+					if (instrumentChunk != null && instrumentChunk.GetUnshiftedNote() > 0 && instrumentChunk.GetUnshiftedNote() < 128 && instrumentChunk.GetUnshiftedNote() != sample.GetAmpEnvelope().Note)
 					{
-						sample.SetAmpEnvelope(NoteConverter.A((int)instrumentChunk.a()));
+						sample.SetAmpEnvelope(NoteConverter.GetNote(instrumentChunk.GetUnshiftedNote()));
 					}
 					// Files at another rate are resampled to the 44100 Hz the editor renders at.
 					int sampleRate = 44100;
-					if (sampleRate != reader.a().d())
+					if (sampleRate != reader.GetFormat().GetSampleRate())
 					{
-						data = Resampler.Resample(data, reader.a().d(), sampleRate);
+						data = Resampler.Resample(data, reader.GetFormat().GetSampleRate(), sampleRate);
 					}
 					sample.SetFilePath(path);
 					sample.SetOriginalSamples(data);

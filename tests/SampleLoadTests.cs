@@ -58,7 +58,7 @@ namespace Acoustics.Tests
 			Sample sample = Load(Harness.Wav(folder, "s.wav", Harness.Tone(440, 44100, 1000), bits: bits, tag: tag));
 
 			Assert.Equal(1000, sample.GetOriginalSamples().Length);
-			Assert.InRange(SampleMath.A(sample.GetOriginalSamples()), 0.49f, 0.51f);
+			Assert.InRange(SampleMath.GetPeak(sample.GetOriginalSamples()), 0.49f, 0.51f);
 			Assert.Equal(sample.GetOriginalSamples()[100], Harness.Tone(440, 44100, 1000)[100], 2);
 		}
 

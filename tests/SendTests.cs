@@ -204,7 +204,7 @@ namespace Acoustics.Tests
 
 			float[] filtered = sample.GetFilteredCopy(44100, true, out gain);
 			Assert.InRange(gain, 2f, 5f);
-			Assert.InRange(a.SampleMath.A(filtered), 2 * 0.5f, 5 * 0.5f);
+			Assert.InRange(a.SampleMath.GetPeak(filtered), 2 * 0.5f, 5 * 0.5f);
 
 			sample.SetSamples(Harness.Tone(100, 44100, 4410));
 			sample.GetFilteredCopy(44100, true, out gain);
