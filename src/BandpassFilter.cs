@@ -18,16 +18,16 @@ namespace Acoustics
 		/// <summary>
 		/// Creates a new instance of <see cref="BandpassFilter"/>.
 		/// </summary>
-		/// <param name="freqCut">The cut-off frequency of the high-pass chain.</param>
-		/// <param name="orderCut">The cut-off frequency of the low-pass chain.</param>
+		/// <param name="highPassCut">The cut-off frequency of the high-pass chain.</param>
+		/// <param name="lowPassCut">The cut-off frequency of the low-pass chain.</param>
 		/// <param name="order">Number of stages in each chain.</param>
 		/// <param name="sampleRate">The sampling rate of the signal.</param>
-		public BandpassFilter(double freqCut, double orderCut, int order, double sampleRate)
+		public BandpassFilter(double highPassCut, double lowPassCut, int order, double sampleRate)
 		{
-			// orderCut sets the low-pass chain and freqCut the high-pass chain. The pass band lies
-			// between them only while freqCut is the lower of the two.
-			lowPassChain = new BiquadChain(orderCut, order, sampleRate);
-			highPassChain = new BiquadChainAlt(freqCut, order, sampleRate);
+			// lowPassCut sets the low-pass chain and highPassCut the high-pass chain. The pass band lies
+			// between them only while highPassCut is the lower of the two.
+			lowPassChain = new BiquadChain(lowPassCut, order, sampleRate);
+			highPassChain = new BiquadChainAlt(highPassCut, order, sampleRate);
 		}
 
 		/// <summary>

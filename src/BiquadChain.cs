@@ -17,11 +17,11 @@ namespace Acoustics
 		public BiquadChain(double cutOffFreq, int order, double sampleRate)
 		{
 			sections = new BiquadSection[order];
-			for (int ig = 0; ig < order; ig++)
+			for (int i = 0; i < order; i++)
 			{
 				// Sections are numbered from 1 and told the total pole count, two per section. For
 				// example, order 2 gives sections 1 and 2 of a 4-pole design.
-				sections[ig] = new BiquadSection(cutOffFreq, ig + 1, order * 2, sampleRate);
+				sections[i] = new BiquadSection(cutOffFreq, i + 1, order * 2, sampleRate);
 			}
 		}
 

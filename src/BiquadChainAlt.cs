@@ -17,11 +17,11 @@ namespace Acoustics
 		public BiquadChainAlt(double cutOffFreq, int order, double sampleRate)
 		{
 			sections = new BiquadSectionAlt[order];
-			for (int ig = 0; ig < order; ig++)
+			for (int i = 0; i < order; i++)
 			{
 				// Sections are numbered from 1 and told the total pole count, two per section. For
 				// example, order 2 gives sections 1 and 2 of a 4-pole design.
-				sections[ig] = new BiquadSectionAlt(cutOffFreq, ig + 1, order * 2, sampleRate);
+				sections[i] = new BiquadSectionAlt(cutOffFreq, i + 1, order * 2, sampleRate);
 			}
 		}
 

@@ -133,18 +133,18 @@ namespace Acoustics
 		/// <summary>
 		/// Exchanges the feed-forward and feedback coefficients, scaled by the reciprocal of the leading gain.
 		/// </summary>
-		public void Advance()
+		public void Invert()
 		{
 			// Swaps the numerator and denominator terms, scaled by 1 / b0 / 1.3. For example, b0 =
 			// 0.5 gives a scale of about 1.538. State is left unchanged.
 			double gain = 1.0 / b0 / 1.3;
-			double ac = a1;
-			double ab = a2;
+			double oldA1 = a1;
+			double oldA2 = a2;
 			a1 = b1 * gain;
 			a2 = b2 * gain;
 			b0 = gain;
-			b1 = ac * gain;
-			b2 = ab * gain;
+			b1 = oldA1 * gain;
+			b2 = oldA2 * gain;
 		}
 
 		/// <summary>

@@ -19,9 +19,9 @@ namespace Acoustics
 		/// </summary>
 		/// <param name="inFilterType">Filter type.</param>
 		/// <param name="inNormalizedFreqOne">The normalized frequency.</param>
-		/// <param name="param3">Value added to the Q of each stage.</param>
+		/// <param name="qOffset">Value added to the Q of each stage.</param>
 		/// <param name="inOrder">Filter order.</param>
-		public EqualizerChain(BiquadFilter.BandType inFilterType, double inNormalizedFreqOne, double param3, int inOrder)
+		public EqualizerChain(BiquadFilter.BandType inFilterType, double inNormalizedFreqOne, double qOffset, int inOrder)
 		{
 			order = inOrder;
 
@@ -44,14 +44,14 @@ namespace Acoustics
 			if (order % 2 != 0)
 			{
 				// The cast is by numeric value, so the two enums must keep matching member order.
-				preFilter = new PreFilter((PreFilter.cx)inFilterType, inNormalizedFreqOne);
+				preFilter = new PreFilter((PreFilter.BandType)inFilterType, inNormalizedFreqOne);
 			}
 
 			for (int i = 0; i < lengthPass; i++)
 			{
-				// param3 is added to every stage's Q, and 0 keeps the plain Butterworth values.
+				// qOffset is added to every stage's Q, and 0 keeps the plain Butterworth values.
 				// The peak gain is fixed at 0.
-				stages[i] = new BiquadFilter(inFilterType, inNormalizedFreqOne, intermQ[i] + param3, 0);
+				stages[i] = new BiquadFilter(inFilterType, inNormalizedFreqOne, intermQ[i] + qOffset, 0);
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace Acoustics
 		{
 			int lengthPasses = stages.Length;
 			// The first-order stage runs before the biquads.
-			double intermResult = preFilter != null ? preFilter.A(inValue) : inValue;
+			double intermResult = preFilter != null ? preFilter.Process(inValue) : inValue;
 
 			for (int i = 0; i < lengthPasses; i++)
 			{
@@ -113,7 +113,7 @@ namespace Acoustics
 
 			if (preFilter != null)
 			{
-				preFilter.A();
+				preFilter.ResetState();
 			}
 		}
 

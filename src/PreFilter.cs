@@ -12,7 +12,7 @@ namespace Acoustics
 		/// <summary>
 		/// The members of <see cref="BiquadFilter.BandType"/>, in the same order.
 		/// </summary>
-		public enum cx
+		public enum BandType
 		{
 			LowPass,
 			LowPassInverted,
@@ -34,22 +34,22 @@ namespace Acoustics
 		/// <summary>
 		/// Creates the stage for the type at the normalized frequency (below 0.5).
 		/// </summary>
-		public PreFilter(cx type, double normalizedFreq)
+		public PreFilter(BandType type, double normalizedFreq)
 		{
 			double k = Math.Tan(Math.PI * normalizedFreq);
 			double norm;
 			switch (type)
 			{
 				// The types whose biquads low-pass: BiquadFilter's first-order low-pass terms.
-				case cx.LowPass:
-				case cx.HighShelf:
+				case BandType.LowPass:
+				case BandType.HighShelf:
 					norm = 1.0 / (1.0 / k + 1.0);
 					b0 = b1 = norm;
 					a1 = (1.0 - 1.0 / k) * norm;
 					break;
 				// The types whose biquads high-pass: BiquadFilter's first-order high-pass terms.
-				case cx.LowPassInverted:
-				case cx.FirstOrderLowPass:
+				case BandType.LowPassInverted:
+				case BandType.FirstOrderLowPass:
 					norm = 1.0 / (k + 1.0);
 					b0 = norm;
 					b1 = -norm;
@@ -64,7 +64,7 @@ namespace Acoustics
 		/// <summary>
 		/// Filters one value.
 		/// </summary>
-		public double A(double input)
+		public double Process(double input)
 		{
 			double output = b0 * input + b1 * x1 - a1 * y1;
 			x1 = input;
@@ -75,7 +75,7 @@ namespace Acoustics
 		/// <summary>
 		/// Clears the stage's state.
 		/// </summary>
-		public void A()
+		public void ResetState()
 		{
 			x1 = y1 = 0.0;
 		}

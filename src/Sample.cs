@@ -377,7 +377,7 @@ namespace Acoustics
                 if (ratio < 0.5)
                 {
                     filter = new BiquadFilter(BiquadFilter.BandType.HighShelf, ratio, 0.70700001716613770, 0.0);
-                    filter.Advance();
+                    filter.Invert();
                 }
             }
             float peak = 0f;

@@ -31,17 +31,17 @@ namespace Acoustics
 		/// <summary>
 		/// Initialize a new instance of <see cref="SecondOrderFilter"/>.
 		/// </summary>
-		/// <param name="inData">Filter frequency cut-off.</param>
+		/// <param name="inCutoff">Filter frequency cut-off.</param>
 		/// <param name="inputSampleRate">Sampling rate of the audio stream that will pass through.</param>
 		/// <param name="filterFilterType">The mode of the filter.</param>
 		/// <param name="paramResonance">Resonance, subtracted from the damping.</param>
-		public SecondOrderFilter(float inData, int inputSampleRate, FilterMode filterFilterType,
+		public SecondOrderFilter(float inCutoff, int inputSampleRate, FilterMode filterFilterType,
 			float paramResonance)
 		{
 			// Resonance 0 gives a damping of about 1.424, just above √2. Larger resonance lowers
 			// damping and raises the peak near the cut-off.
 			damping = (float)(Math.Sqrt(2) - paramResonance + 0.01f);
-			cutoff = inData;
+			cutoff = inCutoff;
 			sampleRate = inputSampleRate;
 			mode = filterFilterType;
 
