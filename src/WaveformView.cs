@@ -79,9 +79,9 @@ namespace Acoustics
 			Refresh();
 		}
 
-		public void SetWaveform(float[] aa)
+		public void SetWaveform(float[] data)
 		{
-			waveform = aa;
+			waveform = data;
 			BuildPath(waveformPath, waveform);
 
 			Refresh();
@@ -95,9 +95,9 @@ namespace Acoustics
 			Refresh();
 		}
 
-		public void SetEnvelope(float[] aa)
+		public void SetEnvelope(float[] data)
 		{
-			envelope = aa;
+			envelope = data;
 			BuildPath(envelopePath, envelope);
 			// The first pass resets the path and traces the envelope left to right. The second
 			// pass appends a flipped copy traced right to left, so the filled shape is mirrored
@@ -112,9 +112,9 @@ namespace Acoustics
 			get { return new Size(400, 169); }
 		}
 
-		protected override void Dispose(bool aa)
+		protected override void Dispose(bool disposing)
 		{
-			if (aa)
+			if (disposing)
 			{
 				if (waveformPath != null)
 				{
@@ -127,12 +127,12 @@ namespace Acoustics
 					envelopePath = null;
 				}
 			}
-			base.Dispose(aa);
+			base.Dispose(disposing);
 		}
 
-		protected override void OnResize(EventArgs aa)
+		protected override void OnResize(EventArgs e)
 		{
-			base.OnResize(aa);
+			base.OnResize(e);
 	        BuildPath(waveformPath, waveform);
 		    // Both envelope passes must run in this order, because only the first one resets
 		    // envelopePath.
@@ -141,11 +141,11 @@ namespace Acoustics
 			Invalidate();
 		}
 
-		protected override void OnPaint(PaintEventArgs aa)
+		protected override void OnPaint(PaintEventArgs e)
 		{
-			base.OnPaint(aa);
+			base.OnPaint(e);
 
-			Graphics graph = aa.Graphics;
+			Graphics graph = e.Graphics;
 			graph.SmoothingMode = SmoothingMode.AntiAlias;
 			graph.PixelOffsetMode = PixelOffsetMode.None;
 
@@ -177,114 +177,114 @@ namespace Acoustics
 			linePen.Dispose();
 		}
 
-		protected override void OnPaintBackground(PaintEventArgs aa)
+		protected override void OnPaintBackground(PaintEventArgs e)
 		{
 			// Do nothing. Prevents background from being cleared.
 		}
 
 		/// <summary>
-		/// With ac false the path is reset first. With ac true the trace is appended mirrored and
+		/// Unless mirrored the path is reset first. When mirrored the trace is appended mirrored and
 		/// reversed. A null array or one of fewer than two values leaves the path empty or unchanged.
 		/// </summary>
-		private void BuildPath(GraphicsPath aa, float[] ab, bool ac = false)
+		private void BuildPath(GraphicsPath path, float[] data, bool mirrored = false)
 		{
-			if (!ac)
+			if (!mirrored)
 			{
-				aa.Reset();
+				path.Reset();
 			}
 
-			if (ab == null || ab.Length < 2)
+			if (data == null || data.Length < 2)
 			{
 				return;
 			}
 
-			int ad = ab.Length;
-			int ae = Width - 2;
-			int bb = Height - 2;
+			int count = data.Length;
+			int width = Width - 2;
+			int height = Height - 2;
 			// Both are halves of the drawable height, using integer division. A height of 169
-			// gives bb 167 and a half-height of 83.
-			float af = bb / 2;
-			float ag = bb / 2;
+			// gives height 167 and a half-height of 83.
+			float center = height / 2;
+			float scale = height / 2;
 
 			// This remembers the last point for your first AddLine call.
-			PointF ah = new PointF();
-			if (ac)
+			PointF last = new PointF();
+			if (mirrored)
 			{
-				ag *= -1;
-				ah = aa.GetLastPoint();
+				scale *= -1;
+				last = path.GetLastPoint();
 			}
 
 			// If we have more entities than pixels, we have to calibrate them together.
 			// Otherwise some entities might be lost
-			if (ae < ab.Length)
+			if (width < data.Length)
 			{
 				// Calculate the entities per pixel.
-				int ai = (ad + ae - 1) / ae;
+				int perPixel = (count + width - 1) / width;
 
-				float aj = float.MaxValue;
-				float ak = float.MinValue;
-				int al = 0; // the current entity
-				int am = 0; // the current pixel
+				float low = float.MaxValue;
+				float high = float.MinValue;
+				int inGroup = 0; // the current entity
+				int pixel = 0; // the current pixel
 
 	            // To keep a smooth wave around the center line, we add space to the left,
 				// so the center of the wave is perfectly on the center entity.
-	            int an = ad / ai;
+	            int columns = count / perPixel;
 				// Centres the used columns. For example, 1000 samples over 398 columns gives
 				// groups of 3, 333 columns used, and an offset of 1 + 65 / 2 = 33.
-				int ao = 1 + (ae - an) / 2;
-	            if (ac)
+				int firstColumn = 1 + (width - columns) / 2;
+	            if (mirrored)
 	            {
-	                // The reverse pass starts from the right-hand edge and steps left as am
+	                // The reverse pass starts from the right-hand edge and steps left as pixel
 	                // decreases.
-	                ao = ae - ao;
+	                firstColumn = width - firstColumn;
 	            }
 
-	            for (int ap = 0; ap < ad; ap++)
+	            for (int i = 0; i < count; i++)
 				{
 					// find the high and low points in the group
-					if (al < ai)
+					if (inGroup < perPixel)
 					{
-						int aq = ac ? ad - 1 - ap : ap;
+						int index = mirrored ? count - 1 - i : i;
 
 						// Values are negated because screen Y grows downward, so positive samples
 						// are drawn above the centre.
-						aj = Math.Min(aj, ab[aq] * -1);
-						ak = Math.Max(ak, ab[aq] * -1);
+						low = Math.Min(low, data[index] * -1);
+						high = Math.Max(high, data[index] * -1);
 
 						// on to the next x value
-						al++;
+						inGroup++;
 					}
 
 					// A group is flushed when it is full or the samples run out, so a short final
 					// group is still drawn.
-					if (al >= ai || ap + 1 >= ad)
+					if (inGroup >= perPixel || i + 1 >= count)
 					{
 						// fit the signal in our display
-						aj = BinaryUtil.Clamp(aj, -1, 1);
-						PointF ar = new PointF(ao + am, af + aj * ag);
+						low = BinaryUtil.Clamp(low, -1, 1);
+						PointF lowPoint = new PointF(firstColumn + pixel, center + low * scale);
 
-						ak = BinaryUtil.Clamp(ak, -1, 1);
-						PointF @as = new PointF(ao + am, af + ak * ag);
+						high = BinaryUtil.Clamp(high, -1, 1);
+						PointF highPoint = new PointF(firstColumn + pixel, center + high * scale);
 
-						if (am != 0)
+						if (pixel != 0)
 						{
-							aa.AddLine(ah, ar);
+							path.AddLine(last, lowPoint);
 						}
 
-						ah = ar;
+						last = lowPoint;
 						// A vertical min-to-max stroke is added only when the spread exceeds half
 						// a pixel.
-						if (Math.Abs(ar.Y - @as.Y) > 0.5f)
+						if (Math.Abs(lowPoint.Y - highPoint.Y) > 0.5f)
 						{
-							aa.AddLine(ah, @as);
-							ah = @as;
+							path.AddLine(last, highPoint);
+							last = highPoint;
 						}
 
 						// reset temp values for next equation
-						aj = float.MaxValue;
-						ak = float.MinValue;
-						al = 0;
-						am += ac ? -1 : 1;
+						low = float.MaxValue;
+						high = float.MinValue;
+						inGroup = 0;
+						pixel += mirrored ? -1 : 1;
 					}
 				}
 
@@ -292,34 +292,34 @@ namespace Acoustics
 			}
 
 			// The total space we can fill with wave.
-			int at = ae / (ad - 1);
+			int step = width / (count - 1);
 			// Whole pixels per step keep the points evenly spaced. For example, 100 samples over
 			// 398 columns gives 4 per step, 396 used, and an offset of 2.
-			int au = at * (ad - 1);
+			int span = step * (count - 1);
 
 			// To keep a smooth wave around the center line, we add space to the left,
 			// so the center of the wave is perfectly on the center entity.
-			int av = 1 + (ae - au) / 2;
-	        if (ac)
+			int origin = 1 + (width - span) / 2;
+	        if (mirrored)
 	        {
-	            av = ae - av;
+	            origin = width - origin;
 	        }
 
-	        for (int aw = 0; aw < ad; aw++)
+	        for (int i = 0; i < count; i++)
 			{
-				int ax = ac ? ad - 1 - aw : aw;
+				int index = mirrored ? count - 1 - i : i;
 
 				// flip the wave, so it's properly drawn, hence the "-1"
-				float ay = BinaryUtil.Clamp(ab[ax] * -1, -1, 1);
-				int az = aw * at * (ac ? -1 : 1);
-				PointF ba = new PointF(av + az, af + ay * ag);
+				float value = BinaryUtil.Clamp(data[index] * -1, -1, 1);
+				int x = i * step * (mirrored ? -1 : 1);
+				PointF point = new PointF(origin + x, center + value * scale);
 
-				if (aw != 0)
+				if (i != 0)
 				{
-					aa.AddLine(ah, ba);
+					path.AddLine(last, point);
 				}
 
-				ah = ba;
+				last = point;
 			}
 		}
 	}
