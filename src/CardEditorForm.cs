@@ -768,7 +768,7 @@ namespace Acoustics
 			if (!this.bank.IsLocked())
 			{
 				PatchEditor editor = sender as PatchEditor;
-				this.LoadSample(editor.GetTrack(), editor.GetSelectedEntry());
+				this.LoadSample(editor.GetZone(), editor.GetSelectedEntry());
 			}
 		}
 

@@ -96,7 +96,7 @@ namespace Acoustics
             this.mode = value;
         }
 
-        public Zone GetTrack()
+        public Zone GetZone()
         {
             return this.zone;
         }
@@ -151,80 +151,80 @@ namespace Acoustics
         /// </summary>
         public void AddChanged(EventHandler value)
         {
-            EventHandler ab = this.changed;
-            EventHandler ac;
+            EventHandler current = this.changed;
+            EventHandler expected;
             do
             {
-                ac = ab;
-                EventHandler ad = (EventHandler) Delegate.Combine(ac, value);
-                ab = Interlocked.CompareExchange<EventHandler>(ref this.changed, ad, ac);
+                expected = current;
+                EventHandler updated = (EventHandler) Delegate.Combine(expected, value);
+                current = Interlocked.CompareExchange<EventHandler>(ref this.changed, updated, expected);
             }
-            while (ab != ac);
+            while (current != expected);
         }
 
         public void RemoveChanged(EventHandler value)
         {
-            EventHandler ab = this.changed;
-            EventHandler ac;
+            EventHandler current = this.changed;
+            EventHandler expected;
             do
             {
-                ac = ab;
-                EventHandler ad = (EventHandler) Delegate.Remove(ac, value);
-                ab = Interlocked.CompareExchange<EventHandler>(ref this.changed, ad, ac);
+                expected = current;
+                EventHandler updated = (EventHandler) Delegate.Remove(expected, value);
+                current = Interlocked.CompareExchange<EventHandler>(ref this.changed, updated, expected);
             }
-            while (ab != ac);
+            while (current != expected);
         }
 
         public void AddSettingsChanged(EventHandler value)
         {
-            EventHandler ab = this.settingsChanged;
-            EventHandler ac;
+            EventHandler current = this.settingsChanged;
+            EventHandler expected;
             do
             {
-                ac = ab;
-                EventHandler ad = (EventHandler) Delegate.Combine(ac, value);
-                ab = Interlocked.CompareExchange<EventHandler>(ref this.settingsChanged, ad, ac);
+                expected = current;
+                EventHandler updated = (EventHandler) Delegate.Combine(expected, value);
+                current = Interlocked.CompareExchange<EventHandler>(ref this.settingsChanged, updated, expected);
             }
-            while (ab != ac);
+            while (current != expected);
         }
 
         public void RemoveSettingsChanged(EventHandler value)
         {
-            EventHandler ab = this.settingsChanged;
-            EventHandler ac;
+            EventHandler current = this.settingsChanged;
+            EventHandler expected;
             do
             {
-                ac = ab;
-                EventHandler ad = (EventHandler) Delegate.Remove(ac, value);
-                ab = Interlocked.CompareExchange<EventHandler>(ref this.settingsChanged, ad, ac);
+                expected = current;
+                EventHandler updated = (EventHandler) Delegate.Remove(expected, value);
+                current = Interlocked.CompareExchange<EventHandler>(ref this.settingsChanged, updated, expected);
             }
-            while (ab != ac);
+            while (current != expected);
         }
 
         public void AddActivated(EventHandler value)
         {
-            EventHandler ab = this.activated;
-            EventHandler ac;
+            EventHandler current = this.activated;
+            EventHandler expected;
             do
             {
-                ac = ab;
-                EventHandler ad = (EventHandler) Delegate.Combine(ac, value);
-                ab = Interlocked.CompareExchange<EventHandler>(ref this.activated, ad, ac);
+                expected = current;
+                EventHandler updated = (EventHandler) Delegate.Combine(expected, value);
+                current = Interlocked.CompareExchange<EventHandler>(ref this.activated, updated, expected);
             }
-            while (ab != ac);
+            while (current != expected);
         }
 
         public void RemoveActivated(EventHandler value)
         {
-            EventHandler ab = this.activated;
-            EventHandler ac;
+            EventHandler current = this.activated;
+            EventHandler expected;
             do
             {
-                ac = ab;
-                EventHandler ad = (EventHandler) Delegate.Remove(ac, value);
-                ab = Interlocked.CompareExchange<EventHandler>(ref this.activated, ad, ac);
+                expected = current;
+                EventHandler updated = (EventHandler) Delegate.Remove(expected, value);
+                current = Interlocked.CompareExchange<EventHandler>(ref this.activated, updated, expected);
             }
-            while (ab != ac);
+            while (current != expected);
         }
 
         private void UpdateSampleControls()
@@ -243,24 +243,24 @@ namespace Acoustics
                 this.rootKeyComboBox.SelectedItem = NoteConverter.GetNote(Math.Min((int)this.selectedEntry.GetAmpEnvelope().Note, 0x80));
                 // 0x80000 = 524288 is the same maximum the designer gives the three up-downs. It
                 // is kept when the source is detached or no original sample data is found.
-                int num = 0x80000;
+                int maximum = 0x80000;
                 if (!this.GetSource().IsDetached())
                 {
                     Sample original = this.GetSource().FindOriginal(this.selectedEntry);
                     if ((original != null) && (original.GetOriginalSamples() != null))
                     {
-                        num = original.GetOriginalSamples().Length;
+                        maximum = original.GetOriginalSamples().Length;
                     }
                     else if (this.selectedEntry.GetOriginalSamples() != null)
                     {
-                        num = this.selectedEntry.GetOriginalSamples().Length;
+                        maximum = this.selectedEntry.GetOriginalSamples().Length;
                     }
                 }
                 // Maximums are set before values, so a loop point beyond the old maximum is not
                 // rejected by the NumericUpDown range check.
-                this.startUpDown.Maximum = num;
-                this.endUpDown.Maximum = num;
-                this.fadeUpDown.Maximum = num;
+                this.startUpDown.Maximum = maximum;
+                this.endUpDown.Maximum = maximum;
+                this.fadeUpDown.Maximum = maximum;
                 this.startUpDown.Value = this.selectedEntry.GetLoopSettings().GetStart();
                 this.endUpDown.Value = this.selectedEntry.GetLoopSettings().GetEnd();
                 this.fadeUpDown.Value = this.selectedEntry.GetLoopSettings().GetFadeLength();
@@ -419,24 +419,24 @@ namespace Acoustics
             {
                 // 0xac44 = 44100, the rate used for rendering. The time formatters divide by the
                 // same 44100.
-                int num = 0xac44;
+                int sampleRate = 0xac44;
                 // RenderScope is a two-bit set: Envelope (1) rescales from the original sample,
                 // Render (2) re-exports into renderBuffer, and Both (3) does both in that order.
                 if ((scope == RenderScope.Envelope) || (scope == RenderScope.Both))
                 {
                     Sample original = this.GetSource().FindOriginal(this.selectedEntry);
-                    this.selectedEntry.CopyAndScale(num, original);
+                    this.selectedEntry.CopyAndScale(sampleRate, original);
                 }
                 if ((scope == RenderScope.Render) || (scope == RenderScope.Both))
                 {
                     // ExportSamples takes the buffer by ref and may replace the array.
-                    this.selectedEntry.ExportSamples(num, ref this.renderBuffer);
+                    this.selectedEntry.ExportSamples(sampleRate, ref this.renderBuffer);
                 }
                 if (refreshView)
                 {
                     // The preview covers the whole zone, while the wave view shows only the
                     // selected sample.
-                    this.previewBuffer = this.zone.RenderSamples(num);
+                    this.previewBuffer = this.zone.RenderSamples(sampleRate);
                     this.waveView.SetWaveform(this.renderBuffer);
                     // While paused, playback data is left untouched. Only Playing gets the new
                     // preview; any other state stops playback.
@@ -504,12 +504,13 @@ namespace Acoustics
             NumericUpDown down;
             if (((this.selectedEntry != null) && !this.updating) && ((down = sender as NumericUpDown) != null))
             {
-                bool ad = this.snapCheckBox.Checked;
+                bool snap = this.snapCheckBox.Checked;
                 // The up-down's Text is its edit text, still the number shown before this change.
-                // ae is true when the new Value is above that number, and af is true when the two
-                // are equal. This text is read with int.Parse and must hold a plain integer.
-                bool ae = down.Value > int.Parse(down.Text);
-                bool af = down.Value == int.Parse(down.Text);
+                // increasing is true when the new Value is above that number, and unchanged is true
+                // when the two are equal. This text is read with int.Parse and must hold a plain
+                // integer.
+                bool increasing = down.Value > int.Parse(down.Text);
+                bool unchanged = down.Value == int.Parse(down.Text);
                 // Set before the Value writes below so they do not re-enter this handler.
                 this.updating = true;
                 if (down == this.startUpDown)
@@ -517,9 +518,9 @@ namespace Acoustics
                     // When the value differs from the edit text, the sample's own adjust method
                     // decides the new start, using snap and direction, and the box is set to its
                     // result. Otherwise the value is stored as is.
-                    if (!af)
+                    if (!unchanged)
                     {
-                        this.selectedEntry.AdjustLoopStart(ad, ae);
+                        this.selectedEntry.AdjustLoopStart(snap, increasing);
                         this.startUpDown.Value = this.selectedEntry.GetLoopSettings().GetStart();
                     }
                     else
@@ -529,21 +530,21 @@ namespace Acoustics
                 }
                 else
                 {
-                    int num;
+                    int distance;
                     if (down == this.endUpDown)
                     {
-                        // -1 is passed when the fade is not linked. When linked, num is the
+                        // -1 is passed when the fade is not linked. When linked, distance is the
                         // current fade-minus-end distance, kept constant while the end moves. For
-                        // example, end 1000 and fade 1012 give num 12, and moving the end to 1100
-                        // sets the fade to 1112.
-                        num = -1;
+                        // example, end 1000 and fade 1012 give distance 12, and moving the end to
+                        // 1100 sets the fade to 1112.
+                        distance = -1;
                         if (this.linkCheckBox.Checked)
                         {
-                            num = this.selectedEntry.GetLoopSettings().GetFadeLength() - this.selectedEntry.GetLoopSettings().GetEnd();
+                            distance = this.selectedEntry.GetLoopSettings().GetFadeLength() - this.selectedEntry.GetLoopSettings().GetEnd();
                         }
-                        if (!af)
+                        if (!unchanged)
                         {
-                            this.selectedEntry.AdjustLoopEnd(ad, ae, num);
+                            this.selectedEntry.AdjustLoopEnd(snap, increasing, distance);
                             this.endUpDown.Value = this.selectedEntry.GetLoopSettings().GetEnd();
                         }
                         else
@@ -552,7 +553,7 @@ namespace Acoustics
                         }
                         if (this.linkCheckBox.Checked)
                         {
-                            this.selectedEntry.GetLoopSettings().SetFadeLength(this.selectedEntry.GetLoopSettings().GetEnd() + num);
+                            this.selectedEntry.GetLoopSettings().SetFadeLength(this.selectedEntry.GetLoopSettings().GetEnd() + distance);
                             this.fadeUpDown.Value = this.selectedEntry.GetLoopSettings().GetFadeLength();
                         }
                         // Green marks a fade-to-end distance that is a multiple of 4; any other
@@ -570,15 +571,15 @@ namespace Acoustics
                     else if (down == this.fadeUpDown)
                     {
                         // Mirror of the end case: with link on, the end follows the fade at the
-                        // same distance. For example, num 12 and fade 2000 put the end at 1988.
-                        num = -1;
+                        // same distance. For example, distance 12 and fade 2000 put the end at 1988.
+                        distance = -1;
                         if (this.linkCheckBox.Checked)
                         {
-                            num =  this.selectedEntry.GetLoopSettings().GetFadeLength() - this.selectedEntry.GetLoopSettings().GetEnd();
+                            distance =  this.selectedEntry.GetLoopSettings().GetFadeLength() - this.selectedEntry.GetLoopSettings().GetEnd();
                         }
-                        if (!af)
+                        if (!unchanged)
                         {
-                            this.selectedEntry.AdjustFadeLength(ad, ae, num);
+                            this.selectedEntry.AdjustFadeLength(snap, increasing, distance);
                             this.fadeUpDown.Value =  this.selectedEntry.GetLoopSettings().GetFadeLength();
                         }
                         else
@@ -587,7 +588,7 @@ namespace Acoustics
                         }
                         if (this.linkCheckBox.Checked)
                         {
-                            this.selectedEntry.GetLoopSettings().SetEnd( this.selectedEntry.GetLoopSettings().GetFadeLength() - num);
+                            this.selectedEntry.GetLoopSettings().SetEnd( this.selectedEntry.GetLoopSettings().GetFadeLength() - distance);
                             this.endUpDown.Value =  this.selectedEntry.GetLoopSettings().GetEnd();
                         }
                         if (((this.selectedEntry.GetLoopSettings().GetFadeLength() - this.selectedEntry.GetLoopSettings().GetEnd()) % 4) == 0)
@@ -714,8 +715,8 @@ namespace Acoustics
         {
             // Zero reads as 0 without touching RateTable. Any other value indexes it directly, so
             // the table must cover the knob range. A table entry of 44100 shows as 1 second.
-            float num = (e.GetValue() == 0) ? 0.0F : (float)this.zone.GetKeyRange().Coefficients[e.GetValue()];
-            e.SetText(string.Format(StringResources.GetText142(), (float) (num / 44100f)));
+            float length = (e.GetValue() == 0) ? 0.0F : (float)this.zone.GetKeyRange().Coefficients[e.GetValue()];
+            e.SetText(string.Format(StringResources.GetText142(), length / 44100f));
         }
 
         private void FormatAttackTime(object sender, KnobControl.FormatEventArgs e)
@@ -723,23 +724,23 @@ namespace Acoustics
             // Values below 0x5f (95) follow 1161.5 * e^(0.0859 * v) samples; from 95 up a fixed
             // 3937682 samples is used. For example, v = 10 gives about 2742 samples, or 0.062 s at
             // 44100.
-            float num = (e.GetValue() < 0x5f) ? ((float) Math.Round((double) (1161.5f * ((float) Math.Exp((double) (0.0859f * e.GetValue())))))) : 3.937682E+06f;
-            float num2 = (e.GetValue() == 0) ? 0f : num;
-            e.SetText(string.Format(StringResources.GetText142(), (float) (num2 / 44100f)));
+            float length = (e.GetValue() < 0x5f) ? (float) Math.Round(1161.5f * (float) Math.Exp(0.0859f * e.GetValue())) : 3.937682E+06f;
+            float shown = (e.GetValue() == 0) ? 0f : length;
+            e.SetText(string.Format(StringResources.GetText142(), shown / 44100f));
         }
 
         private void FormatDecayTime(object sender, KnobControl.FormatEventArgs e)
         {
             // Sample count 1763.5 * e^(0.0837 * v), with 0 meaning none. For example, v = 64 gives
             // about 373950 samples, or 8.48 s.
-            float num = (e.GetValue() == 0) ? 0f : ((float) Math.Round((double) (1763.5f * ((float) Math.Exp((double) (0.0837f * e.GetValue()))))));
-            e.SetText(string.Format(StringResources.GetText142(), (float) (num / 44100f)));
+            float length = (e.GetValue() == 0) ? 0f : (float) Math.Round(1763.5f * (float) Math.Exp(0.0837f * e.GetValue()));
+            e.SetText(string.Format(StringResources.GetText142(), length / 44100f));
         }
 
         private void FormatReleaseTime(object sender, KnobControl.FormatEventArgs e)
         {
-            float num = (e.GetValue() == 0) ? 0.0F : ((float) Math.Round((double) (1763.5f * ((float) Math.Exp((double) (0.0837f * e.GetValue()))))));
-            e.SetText(string.Format(StringResources.GetText142(), (float) (num / 44100f)));
+            float length = (e.GetValue() == 0) ? 0.0F : (float) Math.Round(1763.5f * (float) Math.Exp(0.0837f * e.GetValue()));
+            e.SetText(string.Format(StringResources.GetText142(), length / 44100f));
         }
 
         private void OnPlayStart(object sender, EventArgs e)
@@ -900,9 +901,9 @@ namespace Acoustics
         {
             // Lower-cased so the extension check ignores case.
             string extension = Path.GetExtension(path).ToLower();
-            foreach (string str2 in SupportedExtensions)
+            foreach (string supported in SupportedExtensions)
             {
-                if (extension == str2)
+                if (extension == supported)
                 {
                     return true;
                 }
@@ -918,9 +919,9 @@ namespace Acoustics
             if ((data != null) && !this.GetSource().IsLocked())
             {
                 // One supported file among the dragged files is enough to allow a copy.
-                foreach (string str in data)
+                foreach (string file in data)
                 {
-                    if (IsSupportedFile(str))
+                    if (IsSupportedFile(file))
                     {
                         e.Effect = DragDropEffects.Copy;
                         break;
@@ -934,10 +935,10 @@ namespace Acoustics
             string[] data = e.Data.GetData(DataFormats.FileDrop, false) as string[];
             if ((data != null) && !this.GetSource().IsLocked())
             {
-                bool flag = false;
-                foreach (string str in data)
+                bool failed = false;
+                foreach (string file in data)
                 {
-                    if (IsSupportedFile(str))
+                    if (IsSupportedFile(file))
                     {
                         // Stops at the cap. Files after that point are skipped without a message.
                         if (this.samples.Count >= MaxSamples)
@@ -946,9 +947,9 @@ namespace Acoustics
                         }
                         // Failed files only set a flag, so one message is shown after all files
                         // are tried and the controls are refreshed.
-                        if (!this.zone.TryAddSample(str))
+                        if (!this.zone.TryAddSample(file))
                         {
-                            flag = true;
+                            failed = true;
                         }
                         else
                         {
@@ -966,7 +967,7 @@ namespace Acoustics
                 {
                     this.changed(this, EventArgs.Empty);
                 }
-                if (flag)
+                if (failed)
                 {
                     MessageBox.Show(StringResources.GetText143(), StringResources.GetText144(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }

@@ -299,11 +299,12 @@ namespace Acoustics
         }
 
         /// <summary>
-        /// With a source holding samples, its data and clipped flag are copied verbatim and slot is
-        /// not used. Otherwise the originals are copied and scaled by the decay value, flagging
-        /// clipping if any result exceeds magnitude 1, for example 1.1 times 0.98 gives 1.078.
+        /// With a source holding samples, its data and clipped flag are copied verbatim and
+        /// sampleRate is not used. Otherwise the originals are copied and scaled by the decay
+        /// value, flagging clipping if any result exceeds magnitude 1, for example 1.1 times 0.98
+        /// gives 1.078.
         /// </summary>
-        public void CopyAndScale(int slot, Sample source)
+        public void CopyAndScale(int sampleRate, Sample source)
         {
             SetCrossings(null);
             if (source != null && source.GetSamples() != null)
@@ -350,7 +351,7 @@ namespace Acoustics
         /// When samples exist the caller receives the same array, not a copy, so writes to output
         /// change this sample.
         /// </summary>
-        public void ExportSamples(int slot, ref float[] output)
+        public void ExportSamples(int sampleRate, ref float[] output)
         {
             if (GetSamples() == null)
             {

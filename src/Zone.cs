@@ -161,7 +161,7 @@ namespace Acoustics
 			}
 		}
 
-		public float[] RenderSamples(int note)
+		public float[] RenderSamples(int sampleRate)
 		{
 			// With no samples an empty array is returned; otherwise only the first sample's length
 			// is used.

@@ -222,7 +222,7 @@ namespace Acoustics.Tests
 
 				Assert.Empty(Names(form));
 				Assert.Equal(string.Empty, Harness.Get<TextBox>(form, "tbName").Text);
-				Assert.Null(Harness.Get<PatchEditor>(form, "gfSample1").GetTrack());
+				Assert.Null(Harness.Get<PatchEditor>(form, "gfSample1").GetZone());
 				Assert.Equal(string.Format(App.Localization.StringResources.GetText38(), Harness.Get<string>(form, "title"), App.Localization.StringResources.GetText36(), string.Empty), form.Text);
 				Assert.Single(Directory.GetFiles(folder));
 			}
