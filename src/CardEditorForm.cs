@@ -26,9 +26,9 @@ namespace Acoustics
 		private bool reordering;
 		/// <summary>The card being edited</summary>
 		private readonly Bank bank;
-		/// <summary>The collection of wavefirms</summary>
+		/// <summary>The collection of instruments</summary>
 		private readonly BindingList<Instrument> instruments;
-		/// <summary>The selected wavefirm</summary>
+		/// <summary>The selected instrument</summary>
 		private Instrument selected;
 		/// <summary>Handles access to USB devices</summary>
 		private readonly SampleUploader uploader;
@@ -72,7 +72,7 @@ namespace Acoustics
 		private Timer tmTimer;
 		private ComboBox cbStartType;
 		private Label lbStartType;
-		private KnobControl wvWave1;
+		private KnobControl knChorus;
 		private Button bnPreview;
 
 		private TabControl tcSamples;
@@ -82,7 +82,7 @@ namespace Acoustics
 		private PatchEditor gfSample2;
 		private CheckBox cbUseSample2;
 		private Label lbImportant;
-		private KnobControl wvWave2;
+		private KnobControl knReverb;
 		private Label lbSlotNum;
 		private NumericUpDown udSlotNum;
 		#endregion
@@ -156,9 +156,9 @@ namespace Acoustics
 		{
 			// Polled every 250 ms by tmTimer. The selection is compared before and after the
 			// refresh, and the handler runs only when the selected preset changed.
-			object o = this.cbDevices.SelectedItem as SampleUploader.Preset;
+			object previous = this.cbDevices.SelectedItem as SampleUploader.Preset;
 			this.uploader.RefreshPresets();
-			if (o != this.cbDevices.SelectedItem as SampleUploader.Preset)
+			if (previous != this.cbDevices.SelectedItem as SampleUploader.Preset)
 			{
 				this.DevicesIndexChanged_(this.cbDevices, new EventArgs());
 			}
@@ -436,21 +436,21 @@ namespace Acoustics
 			this.UpdateTitle();
 		}
 
-		/// <summary>Fully updates the data in the wavefirm list from the card</summary>
+		/// <summary>Fully updates the data in the instrument list from the card</summary>
 		private void UpdateList()
 		{
 			if (this.instruments == null || this.instruments.Count == 0)
 			{
-				for (int firm = 0; firm < this.bank.GetInstruments().Count; ++firm)
+				for (int index = 0; index < this.bank.GetInstruments().Count; ++index)
 				{
-					this.instruments.Add(this.bank.GetInstruments()[firm]);
+					this.instruments.Add(this.bank.GetInstruments()[index]);
 				}
 			}
 			else
 			{
-				for (int firm = 0; firm < this.bank.GetInstruments().Count; ++firm)
+				for (int index = 0; index < this.bank.GetInstruments().Count; ++index)
 				{
-					this.instruments[firm] = this.bank.GetInstruments()[firm];
+					this.instruments[index] = this.bank.GetInstruments()[index];
 				}
 			}
 			this.instruments.ResetBindings();
@@ -472,27 +472,27 @@ namespace Acoustics
 			// The controls follow the card's lock even when the selection stays the same.
 			this.UpdateUi();
 
-			foreach (Instrument firm in this.instruments)
+			foreach (Instrument instrument in this.instruments)
 			{
 				// Every zone entry is rebuilt from its source sample at 44100 Hz, the same rate
 				// the preview assumes.
 				int sampleRate = 44100;
-				for (int slot = 0; slot < firm.GetPrimaryZone().GetSamples().Count; ++slot)
+				for (int slot = 0; slot < instrument.GetPrimaryZone().GetSamples().Count; ++slot)
 				{
-					Sample sample = this.bank.GetSourceSample(firm.GetPrimaryZone().GetSamples()[slot]);
-					firm.GetPrimaryZone().GetSamples()[slot].CopyAndScale(sampleRate, sample);
+					Sample sample = this.bank.GetSourceSample(instrument.GetPrimaryZone().GetSamples()[slot]);
+					instrument.GetPrimaryZone().GetSamples()[slot].CopyAndScale(sampleRate, sample);
 				}
-				for (int slot = 0; slot < firm.GetSecondaryZone().GetSamples().Count; ++slot)
+				for (int slot = 0; slot < instrument.GetSecondaryZone().GetSamples().Count; ++slot)
 				{
-					Sample sample = this.bank.GetSourceSample(firm.GetSecondaryZone().GetSamples()[slot]);
-					firm.GetSecondaryZone().GetSamples()[slot].CopyAndScale(sampleRate, sample);
+					Sample sample = this.bank.GetSourceSample(instrument.GetSecondaryZone().GetSamples()[slot]);
+					instrument.GetSecondaryZone().GetSamples()[slot].CopyAndScale(sampleRate, sample);
 				}
 			}
 
 			this.UpdateStats();
 		}
 
-		/// <summary>Fully updates the data fields from the selected wavefirm</summary>
+		/// <summary>Fully updates the data fields from the selected instrument</summary>
 		private void UpdateCard()
 		{
 			// Assigning the controls below raises their change events; gathering makes those
@@ -506,8 +506,8 @@ namespace Acoustics
 			{
 				this.tbName.Text = this.selected.Name;
 				this.cbClass.SelectedItem = this.selected.GetGroup();
-				this.wvWave1.SetValue(this.selected.GetChorus());
-				this.wvWave2.SetValue(this.selected.GetReverb());
+				this.knChorus.SetValue(this.selected.GetChorus());
+				this.knReverb.SetValue(this.selected.GetReverb());
 				this.cbPlayMode.SelectedIndex = this.selected.GetVoices();
 				this.cbStartType.SelectedIndex = this.selected.GetCutoff();
 			}
@@ -523,7 +523,7 @@ namespace Acoustics
 			this.gathering = false;
 		}
 
-		/// <summary>Enables the second zone according to the voice mode of the selected wavefirm</summary>
+		/// <summary>Enables the second zone according to the voice mode of the selected instrument</summary>
 		private void UpdateZones()
 		{
 			this.gathering = true;
@@ -552,8 +552,8 @@ namespace Acoustics
 			this.udSlotNum.Enabled = editable;
 			this.tbName.Enabled = editable & hasSelection;
 			this.cbClass.Enabled = editable & hasSelection;
-			this.wvWave1.Enabled = editable & hasSelection;
-			this.wvWave2.Enabled = editable & hasSelection;
+			this.knChorus.Enabled = editable & hasSelection;
+			this.knReverb.Enabled = editable & hasSelection;
 			this.cbPlayMode.Enabled = editable & hasSelection;
 			this.cbStartType.Enabled = editable & hasSelection;
 			// The 128-instrument cap matches the guard in AddWaveClick_.
@@ -568,20 +568,20 @@ namespace Acoustics
 		{
 			// figure out how much sample data we're sending
 			long totalBytes = 12288;
-			foreach (Instrument firm in this.instruments)
+			foreach (Instrument instrument in this.instruments)
 			{
-				for (int slot = 0; slot < firm.GetPrimaryZone().GetSamples().Count; ++slot)
+				for (int slot = 0; slot < instrument.GetPrimaryZone().GetSamples().Count; ++slot)
 				{
-					if (firm.GetPrimaryZone().GetSamples()[slot].GetSamples() != null && firm.GetPrimaryZone().GetSamples()[slot].loopPoint.GetIndex() == -1)
+					if (instrument.GetPrimaryZone().GetSamples()[slot].GetSamples() != null && instrument.GetPrimaryZone().GetSamples()[slot].loopPoint.GetIndex() == -1)
 					{
-						totalBytes += firm.GetPrimaryZone().GetSamples()[slot].GetSamples().Length;
+						totalBytes += instrument.GetPrimaryZone().GetSamples()[slot].GetSamples().Length;
 					}
 				}
-				for (int slot = 0; slot < firm.GetSecondaryZone().GetSamples().Count; ++slot)
+				for (int slot = 0; slot < instrument.GetSecondaryZone().GetSamples().Count; ++slot)
 				{
-					if (firm.GetSecondaryZone().GetSamples()[slot].GetSamples() != null && firm.GetSecondaryZone().GetSamples()[slot].loopPoint.GetIndex() == -1)
+					if (instrument.GetSecondaryZone().GetSamples()[slot].GetSamples() != null && instrument.GetSecondaryZone().GetSamples()[slot].loopPoint.GetIndex() == -1)
 					{
-						totalBytes += firm.GetSecondaryZone().GetSamples()[slot].GetSamples().Length;
+						totalBytes += instrument.GetSecondaryZone().GetSamples()[slot].GetSamples().Length;
 					}
 				}
 			}
@@ -595,9 +595,9 @@ namespace Acoustics
 			{
 				return;
 			}
-			Instrument firm = new Instrument();
-			this.instruments.Add(firm);
-			this.lbCards.SelectedItem = firm;
+			Instrument instrument = new Instrument();
+			this.instruments.Add(instrument);
+			this.lbCards.SelectedItem = instrument;
 			// For the first instrument the handler is called directly so the selection and the
 			// detail fields are set.
 			if (this.instruments.Count == 1)
@@ -620,9 +620,9 @@ namespace Acoustics
 				return;
 			}
 			this.instruments.RemoveAt(index);
-			foreach (Instrument firm in this.instruments)
+			foreach (Instrument instrument in this.instruments)
 			{
-				foreach (Sample sample in firm.GetPrimaryZone().GetSamples())
+				foreach (Sample sample in instrument.GetPrimaryZone().GetSamples())
 				{
 					// Loop point indices refer to positions in this list, so every entry is
 					// renumbered after a removal to keep pointing at the same instrument.
@@ -635,7 +635,7 @@ namespace Acoustics
 						sample.loopPoint.SetIndex(sample.loopPoint.GetIndex() - 1);
 					}
 				}
-				foreach (Sample sample in firm.GetSecondaryZone().GetSamples())
+				foreach (Sample sample in instrument.GetSecondaryZone().GetSamples())
 				{
 					if (sample.loopPoint.GetIndex() == index)
 					{
@@ -659,9 +659,9 @@ namespace Acoustics
 			// Suppresses ListIndexChanged_ while the item is briefly out of the list; the handler
 			// is called once, explicitly, after the loop points are fixed.
 			this.reordering = true;
-			Instrument firm = this.instruments[selectedIndex];
+			Instrument instrument = this.instruments[selectedIndex];
 			this.instruments.RemoveAt(selectedIndex);
-			this.instruments.Insert(targetIndex, firm);
+			this.instruments.Insert(targetIndex, instrument);
 			this.lbCards.SelectedIndex = targetIndex;
 			this.reordering = false;
 			// Only the two moved positions swap, so loop points aimed at either instrument follow
@@ -843,11 +843,11 @@ namespace Acoustics
 			{
 				return;
 			}
-			if (knob == this.wvWave1)
+			if (knob == this.knChorus)
 			{
 				this.selected.SetChorus(knob.GetValue());
 			}
-			else if (knob == this.wvWave2)
+			else if (knob == this.knReverb)
 			{
 				this.selected.SetReverb(knob.GetValue());
 			}
@@ -930,7 +930,6 @@ namespace Acoustics
 			{
 				return;
 			}
-			Instrument firm = this.selected;
 			// Any running preview is stopped before the editors re-render their buffers.
 			this.player.Stop();
 			this.gfSample1.RecalculateSound();
@@ -939,7 +938,7 @@ namespace Acoustics
 			float[] first = this.gfSample1.GetRenderBuffer();
 			float[] mix;
 			int sampleRate;
-			if (firm.GetSecondaryZone().GetEnabled())
+			if (this.selected.GetSecondaryZone().GetEnabled())
 			{
 				float[] second = this.gfSample2.GetRenderBuffer();
 				float peak = 0f;
@@ -1059,8 +1058,8 @@ namespace Acoustics
 			this.gfSample2 = new Acoustics.PatchEditor();
 			this.cbUseSample2 = new System.Windows.Forms.CheckBox();
 			this.lbImportant = new System.Windows.Forms.Label();
-			this.wvWave1 = new Acoustics.KnobControl();
-			this.wvWave2 = new Acoustics.KnobControl();
+			this.knChorus = new Acoustics.KnobControl();
+			this.knReverb = new Acoustics.KnobControl();
 			this.lbSlotNum = new System.Windows.Forms.Label();
 			this.udSlotNum = new System.Windows.Forms.NumericUpDown();
 			this.gbUsb.SuspendLayout();
@@ -1495,41 +1494,41 @@ namespace Acoustics
 			this.lbImportant.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 			this.lbImportant.Visible = false;
 			// 
-			// wvWave1
+			// knChorus
 			// 
-			this.wvWave1.SetTitle(StringResources.GetText114());
-			this.wvWave1.SetLargeStep(10);
-			this.wvWave1.Location = new System.Drawing.Point(104, 252);
-			this.wvWave1.SetMaximum(127);
-			this.wvWave1.SetMinimum(0);
-			this.wvWave1.Name = StringResources.GetText115();
-			this.wvWave1.SetBipolar(false);
-			this.wvWave1.SetReadOnly(false);
-			this.wvWave1.Size = new System.Drawing.Size(50, 90);
-			this.wvWave1.SetStep(1);
-			this.wvWave1.TabIndex = 147;
-			this.wvWave1.Text = StringResources.GetText114();
-			this.wvWave1.SetUnit(null);
-			this.wvWave1.SetValue(0);
-			this.wvWave1.AddValueChanged(new System.EventHandler(this.KnobChanged_));
+			this.knChorus.SetTitle(StringResources.GetText114());
+			this.knChorus.SetLargeStep(10);
+			this.knChorus.Location = new System.Drawing.Point(104, 252);
+			this.knChorus.SetMaximum(127);
+			this.knChorus.SetMinimum(0);
+			this.knChorus.Name = StringResources.GetText115();
+			this.knChorus.SetBipolar(false);
+			this.knChorus.SetReadOnly(false);
+			this.knChorus.Size = new System.Drawing.Size(50, 90);
+			this.knChorus.SetStep(1);
+			this.knChorus.TabIndex = 147;
+			this.knChorus.Text = StringResources.GetText114();
+			this.knChorus.SetUnit(null);
+			this.knChorus.SetValue(0);
+			this.knChorus.AddValueChanged(new System.EventHandler(this.KnobChanged_));
 			// 
-			// wvWave2
+			// knReverb
 			// 
-			this.wvWave2.SetTitle(StringResources.GetText116());
-			this.wvWave2.SetLargeStep(10);
-			this.wvWave2.Location = new System.Drawing.Point(160, 252);
-			this.wvWave2.SetMaximum(127);
-			this.wvWave2.SetMinimum(0);
-			this.wvWave2.Name = StringResources.GetText117();
-			this.wvWave2.SetBipolar(false);
-			this.wvWave2.SetReadOnly(false);
-			this.wvWave2.Size = new System.Drawing.Size(50, 90);
-			this.wvWave2.SetStep(1);
-			this.wvWave2.TabIndex = 152;
-			this.wvWave2.Text = StringResources.GetText117();
-			this.wvWave2.SetUnit(null);
-			this.wvWave2.SetValue(0);
-			this.wvWave2.AddValueChanged(new System.EventHandler(this.KnobChanged_));
+			this.knReverb.SetTitle(StringResources.GetText116());
+			this.knReverb.SetLargeStep(10);
+			this.knReverb.Location = new System.Drawing.Point(160, 252);
+			this.knReverb.SetMaximum(127);
+			this.knReverb.SetMinimum(0);
+			this.knReverb.Name = StringResources.GetText117();
+			this.knReverb.SetBipolar(false);
+			this.knReverb.SetReadOnly(false);
+			this.knReverb.Size = new System.Drawing.Size(50, 90);
+			this.knReverb.SetStep(1);
+			this.knReverb.TabIndex = 152;
+			this.knReverb.Text = StringResources.GetText117();
+			this.knReverb.SetUnit(null);
+			this.knReverb.SetValue(0);
+			this.knReverb.AddValueChanged(new System.EventHandler(this.KnobChanged_));
 			// 
 			// lbSlotNum
 			// 
@@ -1570,11 +1569,11 @@ namespace Acoustics
 			this.ClientSize = new System.Drawing.Size(894, 636);
 			this.Controls.Add(this.udSlotNum);
 			this.Controls.Add(this.lbSlotNum);
-			this.Controls.Add(this.wvWave2);
+			this.Controls.Add(this.knReverb);
 			this.Controls.Add(this.cbUseSample2);
 			this.Controls.Add(this.tcSamples);
 			this.Controls.Add(this.bnPreview);
-			this.Controls.Add(this.wvWave1);
+			this.Controls.Add(this.knChorus);
 			this.Controls.Add(this.lbStartType);
 			this.Controls.Add(this.cbStartType);
 			this.Controls.Add(this.lbPlayMode);

@@ -74,7 +74,7 @@ namespace Acoustics.Tests
 					AddInstrument(form, "Inst" + i);
 					Harness.Get<ComboBox>(form, "cbPlayMode").SelectedIndex = i + 1;
 					Harness.Get<ComboBox>(form, "cbStartType").SelectedIndex = i + 2;
-					Harness.Get<KnobControl>(form, "wvWave1").SetValue(10 + i);
+					Harness.Get<KnobControl>(form, "knChorus").SetValue(10 + i);
 					if (i < 2)
 					{
 						Harness.Get<ComboBox>(form, "cbClass").SelectedItem = VoiceMode.veloMix;
@@ -105,7 +105,7 @@ namespace Acoustics.Tests
 				Assert.Equal(VoiceMode.veloMix, Harness.Get<ComboBox>(form, "cbClass").SelectedItem);
 				Assert.Equal(2, Harness.Get<ComboBox>(form, "cbPlayMode").SelectedIndex);
 				Assert.Equal(3, Harness.Get<ComboBox>(form, "cbStartType").SelectedIndex);
-				Assert.Equal(11, Harness.Get<KnobControl>(form, "wvWave1").GetValue());
+				Assert.Equal(11, Harness.Get<KnobControl>(form, "knChorus").GetValue());
 				Assert.Equal(31, Harness.Get<KnobControl>(Harness.Get<PatchEditor>(form, "gfSample2"), "rate1Knob").GetValue());
 				Sample sample = Harness.Get<Instrument>(form, "selected").GetPrimaryZone().GetSamples()[0];
 				Assert.Equal("a1", sample.Name);

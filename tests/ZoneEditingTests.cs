@@ -123,8 +123,8 @@ namespace Acoustics.Tests
 		[Fact]
 		public void CardKnobsChangeTheInstrument()
 		{
-			Harness.Get<KnobControl>(form, "wvWave1").SetValue(20);
-			Harness.Get<KnobControl>(form, "wvWave2").SetValue(30);
+			Harness.Get<KnobControl>(form, "knChorus").SetValue(20);
+			Harness.Get<KnobControl>(form, "knReverb").SetValue(30);
 
 			Assert.Equal(20, Selected().GetChorus());
 			Assert.Equal(30, Selected().GetReverb());
