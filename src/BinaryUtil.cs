@@ -70,8 +70,7 @@ namespace Acoustics
 		/// </summary>
 		public static byte[] ToFixedBytes(string text, int length)
 		{
-			byte[] bytes = Encoding.ASCII.GetBytes(Truncate((text ?? string.Empty).PadRight(length), length));
-			return bytes;
+			return Encoding.ASCII.GetBytes(Truncate((text ?? string.Empty).PadRight(length), length));
 		}
 
 		/// <summary>

@@ -63,8 +63,8 @@ namespace Acoustics
 			int sizeOfData = data.Length * 2; // Int16 has 2 bytes.
 			// The RIFF size leaves out its own 8-byte header. 36 is 4 for "WAVE", 24 for the fmt
 			// chunk and 8 for the data header, so 2000 bytes of data give 2036.
-			int subChunk2Size = 36 + sizeOfData;
-			bw.Write(subChunk2Size);
+			int riffSize = 36 + sizeOfData;
+			bw.Write(riffSize);
 			bw.Write(new char[4] { 'W', 'A', 'V', 'E' });
 			bw.Write(new char[4] { 'f', 'm', 't', ' ' });
 			// 16 is the fmt chunk body length for PCM.
