@@ -7,7 +7,7 @@ using Xunit;
 namespace Acoustics.Tests
 {
 	/// <summary>
-	/// Issues 5 and 6: cards made, saved, opened and sent; instrument editing; load results.
+	/// Cards made, saved, opened and sent; instrument editing; load results.
 	/// </summary>
 	public class CardTests : IDisposable
 	{

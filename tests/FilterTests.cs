@@ -4,7 +4,7 @@ using Xunit;
 namespace Acoustics.Tests
 {
 	/// <summary>
-	/// Issue 9: the filter and sound classes as a caller uses them, on tones and impulses.
+	/// The filter and sound classes as a caller uses them, on tones and impulses.
 	/// </summary>
 	public class FilterTests
 	{

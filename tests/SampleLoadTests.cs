@@ -7,7 +7,7 @@ using Xunit;
 namespace Acoustics.Tests
 {
 	/// <summary>
-	/// Issue 4: WAV samples loaded into a zone, their chunks, rates and root keys.
+	/// WAV samples loaded into a zone, their chunks, rates and root keys.
 	/// </summary>
 	public class SampleLoadTests : IDisposable
 	{

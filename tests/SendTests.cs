@@ -8,7 +8,7 @@ using Xunit;
 namespace Acoustics.Tests
 {
 	/// <summary>
-	/// Issue 8: the device list, the transfer to the synthesizer stand-in, the card image and the
+	/// The device list, the transfer to the synthesizer stand-in, the card image and the
 	/// filter BankWriter runs the samples through.
 	/// </summary>
 	public class SendTests : IDisposable

@@ -6,7 +6,7 @@ using Xunit;
 namespace Acoustics.Tests
 {
 	/// <summary>
-	/// Issues 2 and 3: the main window as the program starts it, and the texts the program works
+	/// The main window as the program starts it, and the texts the program works
 	/// with exactly.
 	/// </summary>
 	public class StartTests

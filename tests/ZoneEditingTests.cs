@@ -7,7 +7,7 @@ using Xunit;
 namespace Acoustics.Tests
 {
 	/// <summary>
-	/// Issue 7: the zone tab's knobs, loop boxes and wave view, the card window's knobs, the
+	/// The zone tab's knobs, loop boxes and wave view, the card window's knobs, the
 	/// memory label and the preview.
 	/// </summary>
 	public class ZoneEditingTests : IDisposable
