@@ -8,30 +8,30 @@ namespace Acoustics
 {
     public class ToneParameters
     {
-        private int startIndex;
-        private int endIndex;
-        private int loopStart;
-        private int loopEnd;
-        private Stage envelope;
+        private int byteRate;
+        private int bitsPerSample;
+        private int blockAlign;
+        private int channels;
+        private Stage formatTag;
         private byte [] data;
         private int level;
-        private int pan;
+        private int sampleRate;
 
-        public int StartIndex { get { return startIndex; } set { startIndex = value; } }
+        public int ByteRate { get { return byteRate; } set { byteRate = value; } }
 
-        public int EndIndex { get { return endIndex; } set { endIndex = value; } }
+        public int BitsPerSample { get { return bitsPerSample; } set { bitsPerSample = value; } }
 
-        public int LoopStart { get { return loopStart; } set { loopStart = value; } }
+        public int BlockAlign { get { return blockAlign; } set { blockAlign = value; } }
 
-        public int LoopEnd { get { return loopEnd; } set { loopEnd = value; } }
+        public int Channels { get { return channels; } set { channels = value; } }
 
-        public Stage Envelope { get { return envelope; } set { envelope = value; } }
+        public Stage FormatTag { get { return formatTag; } set { formatTag = value; } }
 
         public byte [] Data { get { return data; } set { data = value; } }
 
         public int Level { get { return level; } set { level = value; } }
 
-        public int Pan { get { return pan; } set { pan = value; } }
+        public int SampleRate { get { return sampleRate; } set { sampleRate = value; } }
     }
 
     internal partial class SampleUploader

@@ -45,14 +45,14 @@ namespace Acoustics
 			ToneParameters wfx = new ToneParameters();
 			// ToneParameters fields only carry the format values. The comments on each Write show
 			// which header field each one fills.
-			wfx.Envelope = Stage.Pos1;
-			wfx.LoopEnd = numChannels;
-			wfx.Pan = sampleRate;
+			wfx.FormatTag = Stage.Pos1;
+			wfx.Channels = numChannels;
+			wfx.SampleRate = sampleRate;
 			// The header describes the 16-bit data written below. For example, 44100 Hz mono gives
 			// a byte rate of 88200 and a block align of 2.
-			wfx.StartIndex = sampleRate * 16 * numChannels / 8;
-			wfx.LoopStart = 16 * numChannels / 8;
-			wfx.EndIndex = 16;
+			wfx.ByteRate = sampleRate * 16 * numChannels / 8;
+			wfx.BlockAlign = 16 * numChannels / 8;
+			wfx.BitsPerSample = 16;
 
 			BinaryWriter bw = new BinaryWriter(InnerStream);
 			// BinaryWriter writes little-endian, and these ASCII characters encode to one byte
@@ -68,14 +68,14 @@ namespace Acoustics
 			bw.Write(new char[4] { 'W', 'A', 'V', 'E' });
 			bw.Write(new char[4] { 'f', 'm', 't', ' ' });
 			// 16 is the fmt chunk body length for PCM.
-			bw.Write(Convert.ToInt32(16));
+			bw.Write(16);
 			// Boxing lets Convert read the enum's underlying value, which must fit in an Int16.
-			bw.Write(Convert.ToInt16((object)wfx.Envelope)); // Audio format
-			bw.Write(Convert.ToInt16(wfx.LoopEnd)); // Num of Channels
-			bw.Write(Convert.ToInt32(wfx.Pan)); // Sampling frequency
-			bw.Write(Convert.ToInt32(wfx.StartIndex)); // Byte rate = sampleRate * bitsPerSample * numChannels / 8
-			bw.Write(Convert.ToInt16(wfx.LoopStart)); // Block align = bitsPerSample * numChannels / 8
-			bw.Write(Convert.ToInt16(wfx.EndIndex)); // Sample bits
+			bw.Write(Convert.ToInt16((object)wfx.FormatTag)); // Audio format
+			bw.Write(Convert.ToInt16(wfx.Channels)); // Num of Channels
+			bw.Write(wfx.SampleRate); // Sampling frequency
+			bw.Write(wfx.ByteRate); // Byte rate = sampleRate * bitsPerSample * numChannels / 8
+			bw.Write(Convert.ToInt16(wfx.BlockAlign)); // Block align = bitsPerSample * numChannels / 8
+			bw.Write(Convert.ToInt16(wfx.BitsPerSample)); // Sample bits
 			bw.Write(new char[4] { 'd', 'a', 't', 'a' });
 			bw.Write(sizeOfData);
 
