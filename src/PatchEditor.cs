@@ -715,7 +715,7 @@ namespace Acoustics
         {
             // Zero reads as 0 without touching RateTable. Any other value indexes it directly, so
             // the table must cover the knob range. A table entry of 44100 shows as 1 second.
-            float length = (e.GetValue() == 0) ? 0.0F : (float)this.zone.GetKeyRange().Coefficients[e.GetValue()];
+            float length = (e.GetValue() == 0) ? 0.0F : (float)this.zone.GetKeyRange().RateTable[e.GetValue()];
             e.SetText(string.Format(StringResources.GetText142(), length / 44100f));
         }
 
