@@ -265,8 +265,8 @@ namespace Acoustics
                 this.endUpDown.Value = this.selectedEntry.GetLoopSettings().GetEnd();
                 this.fadeUpDown.Value = this.selectedEntry.GetLoopSettings().GetFadeLength();
                 this.loopCheckBox.Checked = this.selectedEntry.IsLoopEnabled();
-                this.blockSizeKnob.SetValue((int)this.selectedEntry.GetBlockSize());
-                this.sampleStartKnob.SetValue((int)this.selectedEntry.GetSampleStart());
+                this.blockSizeKnob.SetValue(this.selectedEntry.GetBlockSize());
+                this.sampleStartKnob.SetValue(this.selectedEntry.GetSampleStart());
             }
             else
             {

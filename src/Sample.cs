@@ -374,7 +374,7 @@ namespace Acoustics
             {
                 // The filter is built only when 8192 divided by the rate is under 0.5, that is for
                 // rates above 16384, for example 44100 gives about 0.186.
-                double ratio = 8192.0 / (double)sampleRate;
+                double ratio = 8192.0 / sampleRate;
                 if (ratio < 0.5)
                 {
                     filter = new BiquadFilter(BiquadFilter.BandType.HighShelf, ratio, 0.70700001716613770, 0.0);

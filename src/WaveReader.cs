@@ -22,7 +22,7 @@ namespace a
 		public WaveReader(string path)
 		{
 			reader = new WaveFileReader(path);
-			format = new SampleFormat((Acoustics.Stage)(int)reader.WaveFormat.Encoding, reader.WaveFormat.SampleRate);
+			format = new SampleFormat((Acoustics.Stage)reader.WaveFormat.Encoding, reader.WaveFormat.SampleRate);
 		}
 
 		/// <summary>
